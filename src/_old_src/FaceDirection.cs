@@ -1,0 +1,3 @@
+namespace GDF_shockwave;
+
+public class FaceDirection(uint id) : GmObject(id);
