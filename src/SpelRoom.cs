@@ -343,7 +343,7 @@ public abstract class SpelRoom : Room
         nieuwGedrag = Gedrag.Stil;
         var o = Maak(netTypen[soort], x, y);
         o.Gedrag = o.NetSoort == NetSoort.Volgen ? Gedrag.Volgen
-            : o.NetSoort == NetSoort.Nabootsen ? Gedrag.Nabootsen : Gedrag.Passief;
+            : o.NetSoort == NetSoort.Nabootsen ? Gedrag.Nabootsen : Gedrag.Stil;
         o.NetId = id;
         o.LeesAanmaak(r);
         o.NetBegin(stap);

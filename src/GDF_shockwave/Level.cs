@@ -470,7 +470,7 @@ namespace GDF_shockwave
 
         private void MaakRaceTank(double x, double y)
         {
-            Maak<Tank>(x, y).Configureer(1, 100, 3, 16, "tank2");
+            Maak<Tank>(x, y).Configureer(1, 100, 3, 16, "tank2", 0, 2, 3, 16);
         }
 
         Scherm scherm;
