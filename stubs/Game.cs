@@ -156,6 +156,8 @@ namespace GDF
             foreach (var t in r.Teksten().Where(t => t.Visible && t.GetText().Length > 0)
                          .OrderBy(t => t.Position.Y).ThenBy(t => t.Position.X))
                 s.AppendLine(string.Format(c, "  ({0:0}, {1:0}) {2}", t.Position.X, t.Position.Y, t.GetText().Replace("\n", " / ")));
+            s.AppendLine("  images: " + string.Join(", ", r.Plaatjes().Where(i => i.Visible && i.Bestand != "pixel.png")
+                .Select(i => i.Bestand).Distinct().OrderBy(b => b)));
             s.AppendLine("  instances: " + string.Join(", ", r.Instanties.GroupBy(i => i.GetType().Name)
                 .OrderBy(g => g.Key).Select(g => g.Key + " " + g.Count())));
             s.AppendLine("  music: " + string.Join(", ", Sounds.Loops));

@@ -63,6 +63,7 @@ namespace GDF
 
         internal IReadOnlyList<Instance> Instanties => instanties;
         internal IEnumerable<Text2d> Teksten() => elementen.OfType<Text2d>();
+        internal IEnumerable<Image2d> Plaatjes() => elementen.OfType<Image2d>();
 
         private T Voeg<T>(T e) where T : gdf_Element2d { elementen.Add(e); return e; }
         internal void Weg(gdf_Element2d e) => elementen.Remove(e);
