@@ -56,6 +56,9 @@ public static class LanZoeken
 
     private static List<System.Net.IPAddress> BroadcastAdressen()
     {
+        // SHOCKWAVE_LAN: kondig alleen aan op dit adres (bijvoorbeeld 127.0.0.1), niet op het hele netwerk
+        var vast = Environment.GetEnvironmentVariable("SHOCKWAVE_LAN");
+        if (!string.IsNullOrEmpty(vast)) return new List<System.Net.IPAddress> { System.Net.IPAddress.Parse(vast) };
         var lijst = new List<System.Net.IPAddress> { System.Net.IPAddress.Broadcast };
         try
         {

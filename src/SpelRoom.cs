@@ -12,7 +12,7 @@ public abstract class SpelRoom : Room
 
     private double achterstand;
     internal double nieuweX, nieuweY;
-    internal Gedrag nieuwGedrag = Gedrag.Stil;
+    internal Gedrag nieuwGedrag = Gedrag.Rekenen;
 
     private static int laatsteNetId;
     private double netLaatsteTijd;
@@ -57,7 +57,7 @@ public abstract class SpelRoom : Room
             if (!perType.TryGetValue(s, out var lijst)) perType.Add(s, lijst = new());
             lijst.Add(o);
         }
-        if (Netwerk.IsHost && o.Gedrag == Gedrag.Stil && o.NetSoort != NetSoort.Geen) netNieuw.Add(o);
+        if (Netwerk.IsHost && o.Gedrag == Gedrag.Rekenen && o.NetSoort != NetSoort.Geen) netNieuw.Add(o);
     }
 
     internal void Afmelden(GmObject o)
@@ -65,7 +65,7 @@ public abstract class SpelRoom : Room
         objecten.Remove(o);
         for (var s = o.GetType(); s != null && s != typeof(Instance); s = s.BaseType)
             if (perType.TryGetValue(s, out var lijst)) lijst.Remove(o);
-        if (Netwerk.IsHost && o.Gedrag == Gedrag.Stil)
+        if (Netwerk.IsHost && o.Gedrag == Gedrag.Rekenen)
         {
             if (o.NetId == 0) netNieuw.Remove(o);
             else if (o.NetWegMelden)
