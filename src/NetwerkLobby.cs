@@ -27,7 +27,7 @@ public class NetwerkLobby : SpelRoom
     /// <summary>Het netwerk uit en terug naar de eerste pagina van de lobby.</summary>
     public static void Stoppen()
     {
-        fout = Netwerk.Fout ?? fout;
+        fout = Netwerk.Fout;
         Netwerk.Stop();
         Game.GotoRoom(typeof(NetwerkLobby));
     }

@@ -39,9 +39,9 @@ namespace GDF
 
         private static Type volgende;
         private static bool stoppen;
-        private static readonly ConcurrentQueue<string> regels = new();
+        private static ConcurrentQueue<string> regels = new();
         private static readonly Queue<string> woorden = new();
-        private static volatile bool invoerKlaar;
+        private static bool einde;
         private static int rust;
 
         /// <summary>Makes the room current and runs frames at MaxFPS until Exit or the end of standard input.</summary>
@@ -50,15 +50,16 @@ namespace GDF
             stoppen = false;
             CurrentRoom = null;
             Input.Leeg();
-            regels.Clear();
             woorden.Clear();
-            invoerKlaar = false;
+            einde = false;
+            // elke Run zijn eigen wachtrij; null betekent het einde van de invoer
             var lezer = Console.In;
+            var wachtrij = regels = new ConcurrentQueue<string>();
             new Thread(() =>
             {
                 string regel;
-                while ((regel = lezer.ReadLine()) != null) regels.Enqueue(regel);
-                invoerKlaar = true;
+                while ((regel = lezer.ReadLine()) != null) wachtrij.Enqueue(regel);
+                wachtrij.Enqueue(null);
             }) { IsBackground = true, Name = "toetsen" }.Start();
 
             volgende = room;
@@ -113,9 +114,9 @@ namespace GDF
             {
                 if (woorden.Count == 0)
                 {
-                    if (!regels.TryDequeue(out var regel))
-                        return !(invoerKlaar && regels.IsEmpty && rust > 4);
-                    foreach (var w in regel.Split(' ', '\t', StringSplitOptions.RemoveEmptyEntries)) woorden.Enqueue(w);
+                    if (einde || !regels.TryDequeue(out var regel)) return !(einde && rust > 4);
+                    if (regel == null) einde = true;
+                    else foreach (var w in regel.Split(' ', '\t', StringSplitOptions.RemoveEmptyEntries)) woorden.Enqueue(w);
                     continue;
                 }
                 var woord = woorden.Peek();
