@@ -19,10 +19,11 @@ public class NetwerkLobby : SpelRoom
     /// <summary>De laatste fout: van StartHost/StartKlant, of waarom de verbinding stopte.</summary>
     static string fout;
 
-    static readonly string[] tanks = { "A", "B", "C", "D" };
     readonly TekstInvoer naamInvoer = new(), adresInvoer = new();
     int keuze, persoonlijkheid, frame;
     Scherm scherm;
+    /// <summary>De spellen die het LAN-zoeken nu kent, eens per frame opgehaald.</summary>
+    List<GevondenSpel> spellen = new();
 
     /// <summary>Het netwerk uit en terug naar de eerste pagina van de lobby.</summary>
     public static void Stoppen()
@@ -57,11 +58,12 @@ public class NetwerkLobby : SpelRoom
         frame++;
         if (Netwerk.Actief) return;
         LanZoeken.StartZoeken();
+        spellen = LanZoeken.Spellen;
         if (keuze == 0) naamInvoer.Update();
         if (keuze == RegelsOpening - 1) adresInvoer.Update();
     }
 
-    int RegelsOpening => 3 + LanZoeken.Spellen.Count;
+    int RegelsOpening => 3 + spellen.Count;
 
     int Regels => Netwerk.IsHost ? 11 : Netwerk.IsKlant ? 2 : RegelsOpening;
 
@@ -101,7 +103,6 @@ public class NetwerkLobby : SpelRoom
             keuze = 0;
             return;
         }
-        var spellen = LanZoeken.Spellen;
         if (keuze == 1) fout = Netwerk.StartHost();
         else if (keuze - 2 < spellen.Count) fout = Netwerk.StartKlant(spellen[keuze - 2].Ip);
         else fout = Netwerk.StartKlant(adresInvoer.Tekst);
@@ -214,7 +215,6 @@ public class NetwerkLobby : SpelRoom
         MenuTekenen.DrawMenuSurrounding(s, "NETWORK GAME");
         Regel(s, 0, "NAAM: " + (keuze == 0 ? naamInvoer.MetCursor(frame) : naamInvoer.Tekst), 120);
         Regel(s, 1, "HOST EEN SPEL", 160);
-        var spellen = LanZoeken.Spellen;
         s.Tekst("gevonden", spellen.Count == 0 ? "Geen spellen gevonden op het netwerk" : "Gevonden spellen:", 60, 200, 12, Gm.c_white, 1, false, 6);
         for (int i = 0; i < spellen.Count; i++)
         {
@@ -240,7 +240,7 @@ public class NetwerkLobby : SpelRoom
             "MAX ROOD: " + NetwerkSpel.MaxRood,
             "MAX GEEL: " + NetwerkSpel.MaxGeel,
             "UPDATES: " + NetwerkSpel.Updates(NetwerkSpel.StappenPerUpdate),
-            "MIJN TANK: " + tanks[NetwerkSpel.MijnTankType],
+            "MIJN TANK: " + Menu.tanks[NetwerkSpel.MijnTankType],
             NetwerkSpel.Teams >= 2 ? "MIJN TEAM: " + NetwerkSpel.MijnTeam : "",
             "COMPUTER: " + Tank.Persoonlijkheden[persoonlijkheid].Naam };
         for (int i = 0; i < regels.Length; i++) Regel(s, i, regels[i], 110 + 32 * i);
@@ -253,7 +253,7 @@ public class NetwerkLobby : SpelRoom
     void TekenKlant(Scherm s)
     {
         MenuTekenen.DrawMenuSurrounding(s, "NETWORK GAME: JOIN");
-        Regel(s, 0, "MIJN TANK: " + tanks[NetwerkSpel.MijnTankType], 110);
+        Regel(s, 0, "MIJN TANK: " + Menu.tanks[NetwerkSpel.MijnTankType], 110);
         Regel(s, 1, NetwerkSpel.Teams >= 2 ? "MIJN TEAM: " + NetwerkSpel.MijnTeam : "", 142);
         string status = Netwerk.Fout ?? (Netwerk.Verbonden ? "Verbonden met " + Netwerk.HostIp + ". Wacht op de host..."
             : "Verbinden met " + Netwerk.HostIp + "...");
@@ -276,7 +276,7 @@ public class NetwerkLobby : SpelRoom
         {
             var p = spelers[i];
             string wie = p.Host ? "  host" : p.Ai != 0 ? "  computer" : "";
-            s.Tekst("speler" + i, p.Naam + "  tank " + tanks[Math.Max(0, Math.Min(3, p.TankType))] +
+            s.Tekst("speler" + i, p.Naam + "  tank " + Menu.tanks[Math.Max(0, Math.Min(3, p.TankType))] +
                 (NetwerkSpel.Teams >= 2 ? "  team " + p.Team : "") + wie, 560, 150 + 26 * i, 12, Gm.c_white, 1, false, 6);
         }
     }

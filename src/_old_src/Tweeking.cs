@@ -7,7 +7,6 @@ namespace GDF_shockwave;
 /// </summary>
 public class Tweeking : SpelRoom
 {
-    static readonly string[] tanks = { "A", "B", "C", "D" };
     int choise;
     Scherm scherm;
 
@@ -52,7 +51,7 @@ public class Tweeking : SpelRoom
     {
         Scherm s = scherm;
         MenuTekenen.DrawMenuSurrounding(s, "TUNING");
-        MenuTekenen.DrawButton(s, "k1", 192, 150, choise == 0, 1, "TYPE", tanks[G.tuning_selectedtank], "selectbutton", 250, 100);
+        MenuTekenen.DrawButton(s, "k1", 192, 150, choise == 0, 1, "TYPE", Menu.tanks[G.tuning_selectedtank], "selectbutton", 250, 100);
         MenuTekenen.DrawButton(s, "k2", 192, 263, choise == 1, 1, "COLOR", G.tuning_selectedcolor.ToString(), "selectbutton", 250, 100);
         MenuTekenen.DrawButton(s, "k3", 192, 376, choise == 2, 1, "STABILITY", G.tuning_selectedstability.ToString("0.0", System.Globalization.CultureInfo.InvariantCulture), "selectbutton", 250, 100);
         s.Plaatje("tankplaatje", "back_tank" + (G.tuning_selectedtank + 1) + ".png", 1024 - 162 - 394, 198, 394, 435, Gm.c_white, 1, 5);

@@ -14,7 +14,7 @@ public class Menu : SpelRoom
 	private int number;
 	private static readonly string[] pagina = new string[]{ "TANK SETTINGS", "MAP SETTINGS", "OPONENT SETTINGS", "CAMPAIGN", "QUICK GAME",
 	                                                        "CUSTOM GAME", "RACE", "NETWORK GAME", "NETWORK SETTINGS"};
-	private static readonly string[] tanks = new string[]{ "A", "B", "C", "D"};
+	internal static readonly string[] tanks = new string[]{ "A", "B", "C", "D"};
 	private static readonly string[] upgrades = new string[]{"ONE", "FEW", "AVG", "MANY", "ALL" };
 	private static readonly string[] slimheid = new string[]{"DUMB", "AVG", "GOOD", "HARD" };
 	private int choise_level0, choise;
