@@ -23,7 +23,7 @@ public class SpelTests
         var schermen = uit.Split("== room").Skip(1).ToArray();
         Assert.Contains("Tank 8,", schermen[0]);
         Assert.Contains("Vloer 4", schermen[0]);
-        Assert.Contains("(42, 32) 0", schermen[0]);   // de rode en gele upgradevakken
+        Assert.Matches(@"\(42, 32\) \d+\n  \(233, 32\) \d+", schermen[0]);   // de rode en gele upgradevakken
         Assert.Contains("spr_box_0.png", schermen[0]);
         Assert.NotEqual(Camera(schermen[0])[0], Camera(schermen[1])[0]);   // de camera volgt de rijdende tank
         Assert.StartsWith(" Menu", schermen[2]);
