@@ -136,8 +136,9 @@ public class NetwerkTests : IDisposable
         try
         {
             // wacht tot de host in zijn lobby staat
-            for (int i = 0; i < 100 && !hostUit.ToString().Contains("room NetwerkLobby"); i++)
+            for (int i = 0; i < 100; i++)
             {
+                lock (hostUit) if (hostUit.ToString().Contains("room NetwerkLobby")) break;
                 host.StandardInput.WriteLine("?");
                 Thread.Sleep(200);
             }
