@@ -25,5 +25,13 @@ public class MenuTests
         // muziek uit blijft uit na een herstart
         var opnieuw = Programma.Speel(Array.Empty<string>(), (1.5, "?"));
         Assert.Contains("OFF", opnieuw);
+
+        // explosies: het volume per afstandszone (bereik/10, /4, /2, bereik) uit Data/Sounds/volumes.json, verder weg niets
+        Geluid.Laad();
+        GDF.Game.Scherm();
+        foreach (var (soort, afstand) in new[] { (0, 9.9), (1, 10.0), (2, 24.9), (3, 25.0), (4, 49.9), (5, 50.0), (6, 99.9), (7, 100.0) })
+            Geluid.play_explosion(soort, 100, afstand);
+        Assert.Contains("sounds: explosion1.wav 1.00, explosion2.wav 0.70, explosion3.wav 0.70, explosion4.wav 0.40, "
+            + "explosion5.wav 0.40, explosion6.wav 0.20, explosion7.wav 0.20\n", GDF.Game.Scherm().Replace("\r", ""));
     }
 }

@@ -48,7 +48,8 @@ public class SpelTests
     public void RaceTanksVolgenDeRallypointsEnKomenTerugNaEenVal()
     {
         Programma.NieuweSave();
-        var uit = Programma.Speel(new[] { "--race" }, (3, "?"));
+        var uit = Programma.Speel(new[] { "--klein", "--race" }, (3, "?"));
+        Assert.Contains("window 640x360", uit);   // --klein: het kleine venster
         Assert.Contains("Rallypoint 8,", uit);
         Assert.Contains("Tank 4,", uit);
         Assert.Contains("Vloer 40", uit);
