@@ -120,6 +120,34 @@ public class SpelTests
         tank.EindStap();
         Assert.True(tank.fall);
         Assert.True(tank.zspeed < 0);
+
+        // met nog één leven komt hij één keer terug; bij de volgende val is hij weg
+        tank.autoRejoin = true;
+        tank.autoRejoinLives = 1;
+        tank.Stap();
+        Assert.True(tank.Bestaat);
+        tank.fall = true;
+        tank.Stap();
+        Assert.False(tank.Bestaat);
+    }
+
+    [Fact]
+    public void MaraHoudtHaarUpgradeplanAlsHaarVorigeDoelwitVerAanDeRandStaat()
+    {
+        Programma.NieuweSave();
+        Programma.Speel(new[] { "--quick", "3" }, (0.5, "?"));   // GOOVY: allemaal MARA
+        var tanks = Level.Alle<Tank>().ToArray();
+        var (mara, vorige) = (tanks[0], tanks[1]);
+        mara.get_upgrades_weapon = 0;
+        mara.get_upgrades_various = 8;
+        mara.custom_var0 = 0;
+        mara.custom_var1 = 1;
+        (mara.x, mara.y) = (Level.RoomBreedte / 2, Level.RoomHoogte / 2);
+        (vorige.x, vorige.y) = (100, Level.RoomHoogte / 2);
+        mara.doelwit_previous = vorige;
+        mara.Stap();
+        Assert.Equal(1, mara.custom_var1);
+        Assert.IsType<UpgradePower>(mara.doelwit);
     }
 
     [Fact]

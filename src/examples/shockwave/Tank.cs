@@ -743,7 +743,7 @@ namespace GDF_shockwave
                 if (prev.x < 200 || prev.x > Room.RoomBreedte - 200 ||
                     prev.y < 200 || prev.y > Room.RoomHoogte - 200)
                 {
-                    if (Gm.point_distance(x, y, prev.x, prev.y < 500 ? 1 : 0) != 0 ||
+                    if (Gm.point_distance(x, y, prev.x, prev.y) < 500 ||
                         special_weapon > 2)
                     {
                         custom_var1 = 0;
@@ -1419,7 +1419,7 @@ namespace GDF_shockwave
                     }
                     instance_destroy();
                 }
-                if (autoRejoinLives == 1)
+                if (autoRejoinLives == 0 || autoRejoinLives == 1)
                     autoRejoin = false;
             }
         }
