@@ -43,11 +43,11 @@ public static class LanZoeken
         {
             try
             {
-                string bericht = KOP + "|" + 1 + "|" + Naam.Replace("|", "/") + "|" +
-                    Spelers + "|" + (Open ? 1 : 0) + "|" + 16;
+                string bericht = KOP + "|" + Netwerk.PROTOCOL + "|" + Naam.Replace("|", "/") + "|" +
+                    Spelers + "|" + (Open ? 1 : 0) + "|" + Netwerk.MAX_SPELERS;
                 byte[] data = Encoding.UTF8.GetBytes(bericht);
                 foreach (var doel in BroadcastAdressen())
-                    client.Send(data, data.Length, new IPEndPoint(doel, 17771));
+                    client.Send(data, data.Length, new IPEndPoint(doel, Netwerk.ZOEKPOORT));
             }
             catch { }
             Thread.Sleep(500);
@@ -107,7 +107,7 @@ public static class LanZoeken
         {
             client = new UdpClient();
             client.Client.SetSocketOption(SocketOptionLevel.Socket, SocketOptionName.ReuseAddress, true);
-            client.Client.Bind(new IPEndPoint(IPAddress.Any, 17771));
+            client.Client.Bind(new IPEndPoint(IPAddress.Any, Netwerk.ZOEKPOORT));
             client.Client.ReceiveTimeout = 500;
         }
         catch (Exception e)
@@ -128,7 +128,7 @@ public static class LanZoeken
                 var s = new GevondenSpel
                 {
                     Ip = van.Address.ToString(),
-                    AndereVersie = delen[1] != "" + 1,
+                    AndereVersie = delen[1] != "" + Netwerk.PROTOCOL,
                     Naam = delen[2],
                     Spelers = int.Parse(delen[3]),
                     Open = delen[4] == "1",

@@ -24,12 +24,6 @@ namespace GDF_shockwave
 
         public bool ViewManual { get; private set; }
 
-        // soorten netwerkberichten
-        const int BerichtStart = 1, BerichtWeg = 2, BerichtRonde = 3, BerichtMaak = 4, BerichtStaat = 5, BerichtVerwijder = 6;
-        const int UpdateSpel = 1, BerichtMoment = 2;
-        // toetsbits van het klantpakket
-        const int ToetsVooruit = 1, ToetsVizier = 16, ToetsSchieten = 36;
-
         // Zet de camera naar de eerste tank en beweeg randomly rond de ruimte.
         // Wanneer een tank op enter drukt, gaat de camera naar de volgende tank.
 
@@ -395,7 +389,7 @@ namespace GDF_shockwave
                 if (alle.Count > 0)
                     NetwerkSpel.Scores[winnaar] = NetwerkSpel.Scores.GetValueOrDefault(winnaar) + 1;
                 ToonRondeUitslag(winnaar);
-                Netwerk.Gebeurtenis(BerichtRonde, Stappen, w => {
+                Netwerk.Gebeurtenis(Netwerk.G_UITSLAG, Stappen, w => {
                     w.Tekst(winnaar);
                     w.Byte(NetwerkSpel.Scores.Count);
                     foreach (var p in NetwerkSpel.Scores) { w.Tekst(p.Key); w.Short(p.Value); }
@@ -407,7 +401,7 @@ namespace GDF_shockwave
                 if (campagneHost && NetwerkSpel.Scores.Values.Sum() >= 2)
                 {
                     // aan het eind weer de lobby in
-                    Netwerk.Gebeurtenis(BerichtWeg, Stappen, null);
+                    Netwerk.Gebeurtenis(Netwerk.G_LOBBY, Stappen, null);
                     Game.GotoRoom(typeof(NetwerkLobby));
                     return;
                 }
@@ -497,7 +491,7 @@ namespace GDF_shockwave
                 }
                 // de toetsen van de eigen tank zitten in het klantpakket
                 if (tt is Tank me && IsNetwerkClient && me.bestuurder == Netwerk.MijnId)
-                    aim_pressed = (Netwerk.KlantToetsen & ToetsVizier) != 0;
+                    aim_pressed = (Netwerk.KlantToetsen & Tank.RICHTEN) != 0;
                 if (tt is TankStuk tst) {
                     upgrades_weapon = tst.upgrades_weapon;
                     upgrades_various = tst.upgrades_various;
@@ -554,7 +548,7 @@ namespace GDF_shockwave
         {
             Netwerk.NieuweKamer();
             Netwerk.AanmeldenOpen = false;
-            Netwerk.Gebeurtenis(BerichtStart, 0, w => {
+            Netwerk.Gebeurtenis(Netwerk.G_START, 0, w => {
                 w.UShort(Netwerk.HostEpoch);
                 w.Tekst(G.level);
                 w.Float(RoomBreedte);
@@ -634,7 +628,7 @@ namespace GDF_shockwave
                 if (Game.Input.GetKeyPress(Key.LeftShift) || Game.Input.GetKeyPress(Key.RightShift)) Netwerk.KlantSpeciaal++;
             }
             if (NetwerkLobby.TestRol == "join" && Stappen > 120 && Stappen < 200)
-                Netwerk.KlantToetsen = (byte)(ToetsVooruit | (Stappen > 170 ? ToetsSchieten : 0));
+                Netwerk.KlantToetsen = (byte)(Tank.OMHOOG | (Stappen > 170 ? Tank.LINKS | Tank.SCHIETEN : 0));
         }
 
         bool toonMeting = NetwerkLobby.TestRol != null;
@@ -662,7 +656,7 @@ namespace GDF_shockwave
                 if (keyboard_check_pressed(Key.F10)
                     && NetwerkSpel.StappenPerUpdate > 1) { NetwerkSpel.StappenPerUpdate--; updatesMeldingTimer = 90; }
                 if (keyboard_check_pressed(Key.Escape)) {
-                    Netwerk.Gebeurtenis(BerichtWeg, Stappen, null);
+                    Netwerk.Gebeurtenis(Netwerk.G_LOBBY, Stappen, null);
                     Game.GotoRoom(typeof(NetwerkLobby));
                     return;
                 }
@@ -679,13 +673,13 @@ namespace GDF_shockwave
             if (Stappen % Math.Max(1, NetwerkSpel.StappenPerUpdate) == 0) {
                 var tss = Alle<Tank>().Where(t => t.NetId != 0).ToList();
                 var w = new PakketSchrijver();
-                w.Byte(BerichtMoment);
+                w.Byte(Netwerk.INHOUD_TANKS);
                 w.Byte(NetwerkSpel.StappenPerUpdate);
                 w.Byte(tss.Count);
                 foreach (var t in tss) t.SchrijfMoment(w);
                 hostpakket = w.Klaar();
             }
-            Netwerk.HostVerstuur(UpdateSpel, Stappen, hostpakket);
+            Netwerk.HostVerstuur(Netwerk.KAMER_SPEL, Stappen, hostpakket);
         }
 
         // De gebeurtenissen worden pas verwerkt als hun stap getekend wordt,
@@ -693,7 +687,7 @@ namespace GDF_shockwave
         protected override void VerwerkGebeurtenissen()
         {
             if (!IsNetwerkClient) return;
-            var hostverbeeldt = Netwerk.Gebeurtenissen.Any(e => e[0] == BerichtStart || e[0] == BerichtWeg);
+            var hostverbeeldt = Netwerk.Gebeurtenissen.Any(e => e[0] == Netwerk.G_START || e[0] == Netwerk.G_LOBBY);
             while (Netwerk.Gebeurtenissen.Count > 0)
             {
                 var r = new PakketLezer(Netwerk.Gebeurtenissen.Peek());
@@ -702,27 +696,27 @@ namespace GDF_shockwave
                 if (!hostverbeeldt && hoorAlsStap > NetTekenStap) return;
                 Netwerk.Gebeurtenissen.Dequeue();
                 switch (soort) {
-                    case BerichtStart:
+                    case Netwerk.G_START:
                         StartOntvangen(r);
                         Game.RoomRestart();
                         return;
-                    case BerichtWeg:
+                    case Netwerk.G_LOBBY:
                         Game.GotoRoom(typeof(NetwerkLobby));
                         return;
-                    case BerichtRonde:
+                    case Netwerk.G_UITSLAG:
                         LeesUitslag(r, this);
                         break;
-                    case BerichtMaak: {
+                    case Netwerk.G_NIEUW: {
                         if (NetMaak(r, hoorAlsStap) is TankStuk st && st.bestuurder == Netwerk.MijnId) {
                             var me = Alle<Tank>().FirstOrDefault(t => t.bestuurder == Netwerk.MijnId);
                             CameraNaVal(st, me, me != null ? 50 : 100);
                         }
                         break;
                     }
-                    case BerichtStaat:
+                    case Netwerk.G_STAAT:
                         NetStaat(r, hoorAlsStap);
                         break;
-                    case BerichtVerwijder:
+                    case Netwerk.G_WEG:
                         NetWeg(r);
                         break;
                 }

@@ -69,7 +69,7 @@ public abstract class SpelRoom : Room
         {
             if (o.NetId == 0) netNieuw.Remove(o);
             else if (o.NetWegMelden)
-                Netwerk.Gebeurtenis(6, Stappen,
+                Netwerk.Gebeurtenis(Netwerk.G_WEG, Stappen,
                     w => w.Int(o.NetId));
         }
         if (o.NetId != 0 && netObjecten.TryGetValue(o.NetId, out var nu) && ReferenceEquals(nu, o))
@@ -257,7 +257,7 @@ public abstract class SpelRoom : Room
             int soort = Array.IndexOf(netTypen, o.GetType());
             if (soort <= 0) continue;
             o.NetId = ++laatsteNetId;
-            Netwerk.Gebeurtenis(4, Stappen, w =>
+            Netwerk.Gebeurtenis(Netwerk.G_NIEUW, Stappen, w =>
             {
                 w.Int(o.NetId);
                 w.Byte(soort);
@@ -269,7 +269,7 @@ public abstract class SpelRoom : Room
         foreach (var o in netVernieuwd)
         {
             if (o.Bestaat && o.NetId != 0 && !netNieuw.Contains(o))
-                Netwerk.Gebeurtenis(5, Stappen, w =>
+                Netwerk.Gebeurtenis(Netwerk.G_STAAT, Stappen, w =>
                 {
                     w.Int(o.NetId);
                     w.Float(o.x);
@@ -393,7 +393,7 @@ public abstract class SpelRoom : Room
 
     private static readonly Urho.Key[] bewaakteToetsen = {
         Urho.Key.Up, Urho.Key.Down, Urho.Key.Left, Urho.Key.Right, Urho.Key.Return, Urho.Key.KP_Enter,
-        Urho.Key.Esc, Urho.Key.Space, Urho.Key.LCtrl, Urho.Key.RCtrl, Urho.Key.LShift, Urho.Key.LShift,
+        Urho.Key.Esc, Urho.Key.Space, Urho.Key.LCtrl, Urho.Key.RCtrl, Urho.Key.LShift,
         Urho.Key.RShift, Urho.Key.A, Urho.Key.D, Urho.Key.E, Urho.Key.Q, Urho.Key.S, Urho.Key.T, Urho.Key.W,
         Urho.Key.F5, Urho.Key.F6, Urho.Key.F8, Urho.Key.F9, Urho.Key.F10, Urho.Key.F11,
         Urho.Key.Backspace, Urho.Key.Delete, Urho.Key.Y, Urho.Key.N };

@@ -1316,23 +1316,23 @@ namespace GDF_shockwave
             {
                 if (!EigenToetsenbord || !Level.ViewManual)
                 {
-                    if ((input & 1) != 0)
+                    if ((input & OMHOOG) != 0)
                     {
                         scr_throttle();
                     }
-                    if ((input & 2) != 0)
+                    if ((input & OMLAAG) != 0)
                     {
                         reverse = true;
                         scr_throttle();
                     }
-                    aim_button_pressed = (input & 16) != 0;
-                    if ((input & 4) != 0)
+                    aim_button_pressed = (input & RICHTEN) != 0;
+                    if ((input & LINKS) != 0)
                     {
                         dir_speed += aim_button_pressed ?
                             dir_change_speed / 3.5 : dir_change_speed;
                     }
 
-                    if ((input & 8) != 0)
+                    if ((input & RECHTS) != 0)
                     {
                         dir_speed += aim_button_pressed ?
                             -dir_change_speed / 3.5 : -dir_change_speed;
@@ -1343,7 +1343,7 @@ namespace GDF_shockwave
 
         private void scr_fire()
         {
-            if (shoot >= schietsnelheid && (Invoer & 32) != 0)
+            if (shoot >= schietsnelheid && (Invoer & SCHIETEN) != 0)
             {
                 Kogel.Maak(this, bullettype);
                 shoot = 0;

@@ -16,7 +16,7 @@ namespace GDF_shockwave
                 }
 
             for (int i = 0; i <= 9; ++i)
-                if (Game.Input.GetKeyPress((Key)(48 + i)) || Game.Input.GetKeyPress(numpad[i]))
+                if (Game.Input.GetKeyPress(Key.N0 + i) || Game.Input.GetKeyPress(numpad[i]))
                     Voeg((char)('0' + i));
 
             if (Game.Input.GetKeyPress(Key.Period) || Game.Input.GetKeyPress(Key.KP_Period)) Voeg('.');
