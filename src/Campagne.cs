@@ -133,7 +133,7 @@ namespace GDF_shockwave
         private static string Rondetijd(Level l)
         {
             return (l.timeSeconds / 60).ToString() + ":" + (l.timeSeconds % 60).ToString() + ":" +
-                ((int)((double)l.timeTicks / 3.2)).ToString();
+                ((int)(l.timeTicks / 3.2)).ToString();
         }
 
         // Campaign levels
@@ -1278,11 +1278,10 @@ namespace GDF_shockwave
                 {
                     for (int k = 0; k < ny; k++)
                     {
-                        Steen P = l.Maak<Steen>(x + (double)j * 64,
-                            y + (double)k * 64);
-                        P.z = z + (double)i * 48;
-                        Steen H = P;
-                        P.tz0 = H.tz1 = H.z;
+                        Steen steen = l.Maak<Steen>(x + j * 64,
+                            y + k * 64);
+                        steen.z = z + i * 48;
+                        steen.tz0 = steen.tz1 = steen.z;
                     }
                 }
             }

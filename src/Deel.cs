@@ -146,8 +146,8 @@ namespace GDF_shockwave
         public void Plaats(double x, double y, double z, double hoek)
         {
             hoek += ExtraHoek;
-            double cosO = System.Math.Cos(hoek * 3.141592653589793 / 180);
-            double sinO = System.Math.Sin(hoek * 3.141592653589793 / 180);
+            double cosO = System.Math.Cos(hoek * System.Math.PI / 180);
+            double sinO = System.Math.Sin(hoek * System.Math.PI / 180);
 
             double mx = (X1 + X2) / 2;
             double my = (Y1 + Y2) / 2;

@@ -152,8 +152,8 @@ namespace GDF_shockwave
                 var d = 64 + RoomBreedte / 3 + RoomBreedte / 3 * Math.Sin(alk1);
                 var xAdd = RoomBreedte / 4 * Math.Sin(alk1 + 10);
                 var yAdd = RoomHoogte / 4 * Math.Sin(alk2 + 10);
-                ex = RoomBreedte / 2 - Math.Cos(dir * 0.01746) * d;
-                ey = RoomHoogte / 2 + Math.Sin(dir * 0.01746) * d;
+                ex = RoomBreedte / 2 - Math.Cos(dir * G.con_pi) * d;
+                ey = RoomHoogte / 2 + Math.Sin(dir * G.con_pi) * d;
                 ez = z;
                 dx = RoomBreedte / 2 + xAdd;
                 dy = RoomHoogte / 2 + yAdd;
@@ -164,8 +164,8 @@ namespace GDF_shockwave
                 var z = ct.TekenZ;
                 CameraX = ct.TekenX;
                 CameraY = ct.TekenY;
-                ex = ct.TekenX - Math.Cos(ct.TekenRichting * 0.01746) * 120;
-                ey = ct.TekenY + Math.Sin(ct.TekenRichting * 0.01746) * 120;
+                ex = ct.TekenX - Math.Cos(ct.TekenRichting * G.con_pi) * 120;
+                ey = ct.TekenY + Math.Sin(ct.TekenRichting * G.con_pi) * 120;
                 ez = 74 + z / 3 + z / 6 * z / 6 / 35;
                 dx = ct.TekenX;
                 dy = ct.TekenY;
@@ -733,7 +733,7 @@ namespace GDF_shockwave
             {
                 if (string.IsNullOrEmpty(t.naam) || t == (_tank_camera as Tank)) continue;
                 var cam = Camera;
-                var afstand = (Gm.NaarGdf(t.TekenX, t.TekenY, t.TekenZ) - cam.Position).Length * 16.0;
+                var afstand = (Gm.NaarGdf(t.TekenX, t.TekenY, t.TekenZ) - cam.Position).Length * Gm.SCHAAL;
                 var grootte = (float)Math.Round(10 * Math.Max(0.45, Math.Min(1, 250 / Math.Max(1, afstand))) * 2) / 2f;
                 var p = Gm.NaarGdf(t.TekenX, t.TekenY, t.TekenZ + 40 + Math.Max(0, afstand - 250) * 0.06);
                 var kijkrichting = Methods._3D_PointInDirection(cam.Position, cam.Rotation, 1f, Vector3.Zero) - cam.Position;
@@ -789,7 +789,7 @@ namespace GDF_shockwave
             var regels = new List<string>();
             if (IsNetwerkClient) {
                 regels.Add("heen en terug " + (Netwerk.Rtt < 0 ? "?" : Netwerk.Rtt + " ms") +
-                    "   verlies " + Netwerk.Verlies + "%   marge " + NetVertraging.ToString("0.0") + " stappen (" + (NetVertraging * 1000 / 30).ToString("0") + " ms)"
+                    "   verlies " + Netwerk.Verlies + "%   marge " + NetVertraging.ToString("0.0") + " stappen (" + (NetVertraging * 1000 / STAPPEN_PER_SECONDE).ToString("0") + " ms)"
                     + "   schommeling " + NetSchommeling.ToString("0.00"));
                 regels.Add("pakketten " + Netwerk.HostPakkettenPerSeconde + "/s   binnen " + (Netwerk.BytesInPerSeconde / 1024).ToString("0.0") + " kB/s   uit " + (Netwerk.BytesUitPerSeconde / 1024).ToString("0.0") + " kB/s   wachtrij " + Netwerk.Gebeurtenissen.Count + "   " + FPS.ToString("0") + " fps");
             }

@@ -184,7 +184,7 @@ namespace GDF_shockwave
 		private static PakketSchrijver Nieuw( byte soort )
 		{
 			PakketSchrijver s = new PakketSchrijver();
-			s.Byte( (byte) 'S' ); s.Byte( (byte) 'W' ); s.Byte( PROTOCOL ); s.Byte( soort );
+			s.Byte( 'S' ); s.Byte( 'W' ); s.Byte( PROTOCOL ); s.Byte( soort );
 			return s;
 		}
 
@@ -861,22 +861,22 @@ namespace GDF_shockwave
 		{
 			PakketSchrijver s = new PakketSchrijver();
 			s.Byte( Netwerk.INHOUD_LOBBY );
-			s.Byte( (byte) Veld );
-			s.Byte( (byte) Teams );
-			s.Byte( (byte) Levens );
-			s.Byte( (byte) Rood );
-			s.Byte( (byte) Geel );
-			s.Byte( (byte) MaxRood );
-			s.Byte( (byte) MaxGeel );
-			s.Byte( (byte) StappenPerUpdate );
+			s.Byte( Veld );
+			s.Byte( Teams );
+			s.Byte( Levens );
+			s.Byte( Rood );
+			s.Byte( Geel );
+			s.Byte( MaxRood );
+			s.Byte( MaxGeel );
+			s.Byte( StappenPerUpdate );
 			s.Byte( LobbySpelers.Count );
 			foreach ( LobbySpeler p in LobbySpelers )
 			{
-				s.Byte( (byte) p.Id );
-				s.Byte( (byte) p.Ai );
+				s.Byte( p.Id );
+				s.Byte( p.Ai );
 				s.Tekst( p.Naam );
-				s.Byte( (byte) p.TankType );
-				s.Byte( (byte) p.Team );
+				s.Byte( p.TankType );
+				s.Byte( p.Team );
 				s.Bool( p.Host );
 			}
 			return s.Klaar();

@@ -196,8 +196,8 @@ namespace GDF_shockwave
             for (int i = 0; i < level.numberOfCreatedTanks; i++)
             {
                 Tank tank = G.createdTanks[i];
-                tank.x = level.RoomBreedte / 2.0 - Math.Cos(segment * i * 0.01746) * level.RoomBreedte * (1.0 / 3.0);
-                tank.y = level.RoomHoogte / 2.0 + Math.Sin(segment * i * 0.01746) * level.RoomBreedte * (1.0 / 3.0);
+                tank.x = level.RoomBreedte / 2.0 - Math.Cos(segment * i * G.con_pi) * level.RoomBreedte * (1.0 / 3.0);
+                tank.y = level.RoomHoogte / 2.0 + Math.Sin(segment * i * G.con_pi) * level.RoomBreedte * (1.0 / 3.0);
                 if (face != null)
                 {
                     tank.facing_direction = Gm.point_direction(tank.x, tank.y, face.x, face.y);
@@ -409,8 +409,8 @@ namespace GDF_shockwave
                     {
                         Tank tank = level.Maak<Tank>(0, 0);
                         tank.Configureer(tankType - 1, team, 0, 0, "team " + team + ", type " + tankType + ", nr " + n, team, team, 0, 0);
-                        tank.x = level.RoomBreedte / 2.0 - Math.Cos(segment * nummer * 0.01746) * level.RoomBreedte * (1.0 / 3.0);
-                        tank.y = level.RoomHoogte / 2.0 + Math.Sin(segment * nummer * 0.01746) * level.RoomBreedte * (1.0 / 3.0);
+                        tank.x = level.RoomBreedte / 2.0 - Math.Cos(segment * nummer * G.con_pi) * level.RoomBreedte * (1.0 / 3.0);
+                        tank.y = level.RoomHoogte / 2.0 + Math.Sin(segment * nummer * G.con_pi) * level.RoomBreedte * (1.0 / 3.0);
                         if (face != null)
                         {
                             tank.facing_direction = Gm.point_direction(tank.x, tank.y, face.x, face.y);

@@ -101,7 +101,7 @@ namespace GDF_shockwave
             get
             {
                 return doelwit != null && doelwit.Bestaat ?
-                    doelwit : doelwit ?? (GmObject) this;
+                    doelwit : doelwit ?? this;
             }
         }
 

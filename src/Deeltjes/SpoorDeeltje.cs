@@ -39,10 +39,10 @@ public class SpoorDeeltje : GmObject
         if (lengthbegin <= 0) return;
         if (bol == null) bol = new Onderdeel(Vorm.Bol, -0.5, -0.5, -0.5, 0.5, 0.5, 0.5, "tex_white.png");
         var l = Math.Max(0, length - T);
-        var sc = size_begin + (size_end - size_begin) * (1 - l / (double)lengthbegin);
+        var sc = size_begin + (size_end - size_begin) * (1 - l / lengthbegin);
         var rnow = Math.Max(0.01, sc / 2);
         bol.Zet(-rnow, -rnow, -rnow, rnow, rnow, rnow);
-        bol.Kleur(color, l / (double)lengthbegin);
+        bol.Kleur(color, l / lengthbegin);
         bol.Plaats(tekenX, tekenY, tekenZ, 0);
     }
 
