@@ -303,9 +303,9 @@ namespace GDF_shockwave
             }
             else
             {
-                Tank T = G.createdTanks[4];
+                Tank speler = G.createdTanks[4];
 
-                if (G.condition1 == 0 && T.upgrades_weapon == 2)
+                if (G.condition1 == 0 && speler.upgrades_weapon == 2)
                 {
                     l.play_voice(3);
                     G.condition1 = 1;
@@ -357,11 +357,11 @@ namespace GDF_shockwave
                     if (l.timer1 == 90)
                     {
                         l.play_voice(6);
-                        T.max_upgrades_weapon = 4;
+                        speler.max_upgrades_weapon = 4;
                         G.condition1 = 3;
                     }
                 }
-                if (G.condition1 == 3 && T.upgrades_weapon == 4)
+                if (G.condition1 == 3 && speler.upgrades_weapon == 4)
                 {
                     G.condition1 = 4;
                     G.condition2 = 0;
@@ -417,8 +417,8 @@ namespace GDF_shockwave
             }
             else
             {
-                Tank H = G.createdTanks[0];
-                H.get_upgrades_weapon = 0;
+                Tank holo = G.createdTanks[0];
+                holo.get_upgrades_weapon = 0;
 
                 if (G.createdTanks[1].fall)
                     l.play_voice(3);
@@ -878,18 +878,18 @@ namespace GDF_shockwave
             }
             else
             {
-                Tank H = G.createdTanks[0];
+                Tank speler = G.createdTanks[0];
                 if (G.condition3 == 0)
                 {
-                    H.x = 3392;
-                    H.y = 512;
-                    H.speed = 0;
+                    speler.x = 3392;
+                    speler.y = 512;
+                    speler.speed = 0;
                     FaceDirection f = l.instance_find<FaceDirection>(0);
                     if (f != null)
-                        H.facing_direction = Gm.point_direction(3392, 512, f.x, f.y);
+                        speler.facing_direction = Gm.point_direction(3392, 512, f.x, f.y);
                     l.timer1++;
                     if (l.timer1 == 220)
-                        l.CameraVolg(H);
+                        l.CameraVolg(speler);
                     if (l.timer1 > 455)
                     {
                         G.condition3 = 1;
@@ -899,9 +899,9 @@ namespace GDF_shockwave
                 }
                 if (G.condition3 == 1)
                     l.timeTicks++;
-                if (G.condition2 == 0 && Gm.point_distance(2880, 2112, H.x, H.y) < 500)
+                if (G.condition2 == 0 && Gm.point_distance(2880, 2112, speler.x, speler.y) < 500)
                     G.condition2 = 1;
-                if (G.condition2 == 1 && Gm.point_distance(3392, 512, H.x, H.y) < 100)
+                if (G.condition2 == 1 && Gm.point_distance(3392, 512, speler.x, speler.y) < 100)
                 {
                     if (l.timeSeconds < 40)
                     {
@@ -921,10 +921,10 @@ namespace GDF_shockwave
                         l.play_voice(3);
                     }
                 }
-                if (H.fall)
+                if (speler.fall)
                 {
-                    H.x = 3392;
-                    H.y = 512;
+                    speler.x = 3392;
+                    speler.y = 512;
                     G.condition2 = 0;
                     l.timeSeconds = 0;
                     l.timeTicks = 0;
@@ -1163,23 +1163,23 @@ namespace GDF_shockwave
             }
             else
             {
-                Tank T = G.createdTanks[0];
+                Tank speler = G.createdTanks[0];
                 FaceDirection f = l.instance_find<FaceDirection>(0);
-                if (Gm.point_distance(3648, 1024, T.x, T.y) < 250)
+                if (Gm.point_distance(3648, 1024, speler.x, speler.y) < 250)
                 {
-                    T.upgrades_various = 15;
+                    speler.upgrades_various = 15;
                 }
                 if (G.condition3 == 0)
                 {
-                    T.x = 256;
-                    T.y = 512;
-                    T.speed = 0;
+                    speler.x = 256;
+                    speler.y = 512;
+                    speler.speed = 0;
                     if (f != null)
-                        T.facing_direction = Gm.point_direction(256, 512, f.x, f.y);
-                    T.upgrades_various = 15;
+                        speler.facing_direction = Gm.point_direction(256, 512, f.x, f.y);
+                    speler.upgrades_various = 15;
                     l.timer1++;
                     if (l.timer1 > 220)
-                        l.CameraVolg(T);
+                        l.CameraVolg(speler);
                     if (l.timer1 > 455)
                     {
                         G.condition3 = 1;
@@ -1188,9 +1188,9 @@ namespace GDF_shockwave
                 }
                 if (G.condition3 == 1)
                     l.timeTicks++;
-                if (G.condition2 == 0 && Gm.point_distance(3392, 3456, T.x, T.y) < 500)
+                if (G.condition2 == 0 && Gm.point_distance(3392, 3456, speler.x, speler.y) < 500)
                     G.condition2 = 1;
-                if (G.condition2 == 1 && Gm.point_distance(256, 512, T.x, T.y) < 200)
+                if (G.condition2 == 1 && Gm.point_distance(256, 512, speler.x, speler.y) < 200)
                 {
                     if (l.timeSeconds <= 33 && G.condition4 == 0)
                     {
@@ -1230,13 +1230,13 @@ namespace GDF_shockwave
                         }
                     }
                 }
-                if (T.fall)
+                if (speler.fall)
                 {
-                    T.x = 256;
-                    T.y = 512;
+                    speler.x = 256;
+                    speler.y = 512;
                     if (f != null)
-                        T.facing_direction = Gm.point_direction(256, 512, f.x, f.y);
-                    T.upgrades_various = 15;
+                        speler.facing_direction = Gm.point_direction(256, 512, f.x, f.y);
+                    speler.upgrades_various = 15;
                     G.condition2 = 0;
                     l.timeSeconds = 0;
                     l.timeTicks = 0;

@@ -98,10 +98,10 @@ namespace GDF_shockwave
             for (int i = 1; i <= aantal && i < stemTekst.Length; i++)
             {
                 // Elk bericht is een los tekstbestand.
-                string dir = "Data/Sounds/Voice/" + level + "/v" + level + "_" + i + ".txt";
-                if (File.Exists(dir))
+                string pad = "Data/Sounds/Voice/" + level + "/v" + level + "_" + i + ".txt";
+                if (File.Exists(pad))
                 {
-                    string[] regels = File.ReadAllLines(dir);
+                    string[] regels = File.ReadAllLines(pad);
                     stemTekst[i] = string.Join("\n", regels);
                     stemRegels[i] = regels.Length;
                 }

@@ -235,7 +235,7 @@ namespace GDF_shockwave
             RoomHoogte = r.GetProperty("h").GetDouble();
             G.rallypoints.Clear();
             var checkpoints = new List<(long id, Rallypoint entry)>();
-            var bliftmuren = false;
+            var heeftMuren = false;
             foreach (var inst in r.GetProperty("instances").EnumerateArray()) {
                 var x = inst.GetProperty("x").GetDouble();
                 var y = inst.GetProperty("y").GetDouble();
@@ -243,12 +243,12 @@ namespace GDF_shockwave
                     case "floor128": Maak<Vloer>(x, y).Zet(128); break;
                     case "floor256": Maak<Vloer>(x, y).Zet(256); break;
                     case "floor512": Maak<Vloer>(x, y).Zet(512); break;
-                    case "wallH128": Maak<Muur>(x, y).Zet(true, 128); bliftmuren = true; break;
-                    case "wallH256": Maak<Muur>(x, y).Zet(true, 256); bliftmuren = true; break;
-                    case "wallH512": Maak<Muur>(x, y).Zet(true, 512); bliftmuren = true; break;
-                    case "wallV128": Maak<Muur>(x, y).Zet(false, 128); bliftmuren = true; break;
-                    case "wallV256": Maak<Muur>(x, y).Zet(false, 256); bliftmuren = true; break;
-                    case "wallV512": Maak<Muur>(x, y).Zet(false, 512); bliftmuren = true; break;
+                    case "wallH128": Maak<Muur>(x, y).Zet(true, 128); heeftMuren = true; break;
+                    case "wallH256": Maak<Muur>(x, y).Zet(true, 256); heeftMuren = true; break;
+                    case "wallH512": Maak<Muur>(x, y).Zet(true, 512); heeftMuren = true; break;
+                    case "wallV128": Maak<Muur>(x, y).Zet(false, 128); heeftMuren = true; break;
+                    case "wallV256": Maak<Muur>(x, y).Zet(false, 256); heeftMuren = true; break;
+                    case "wallV512": Maak<Muur>(x, y).Zet(false, 512); heeftMuren = true; break;
                     case "face_direction": Maak<FaceDirection>(x, y); break;
                     case "rallypoint":
                         checkpoints.Add((inst.GetProperty("id").GetInt64(), Maak<Rallypoint>(x, y))); break;
@@ -262,7 +262,7 @@ namespace GDF_shockwave
             // maar op de oudste aanmaak eerst
             checkpoints.Sort((a, b) => a.id.CompareTo(b.id));
             foreach (var cp in checkpoints) G.rallypoints.Add(cp.entry);
-            if (bliftmuren) {
+            if (heeftMuren) {
                 G.withoutHBorders = false;
                 G.withoutVBorders = false;
             }
@@ -380,9 +380,9 @@ namespace GDF_shockwave
         void HostRondes()
         {
             var alle = Alle<Tank>().ToList();
-            var eindelijk = alle.Count <= 1 || (G.number_of_teams >= 2 &&
+            var rondeVoorbij = alle.Count <= 1 || (G.number_of_teams >= 2 &&
                 alle.Select(t => t.team).Distinct().Count() <= 1);
-            if (eindelijk) restarttimer++;
+            if (rondeVoorbij) restarttimer++;
             if (restarttimer == 1) {
                 var winnaar = alle.Count == 0 ? "NIEMAND"
                     : G.number_of_teams >= 2 ? "TEAM " + alle[0].team : alle[0].naam;
@@ -397,8 +397,8 @@ namespace GDF_shockwave
             }
             if (restarttimer > 150) {
                 G.tankcounter = 0;
-                var campagneHost = NetwerkLobby.TestRol == "host";
-                if (campagneHost && NetwerkSpel.Scores.Values.Sum() >= 2)
+                var testHost = NetwerkLobby.TestRol == "host";
+                if (testHost && NetwerkSpel.Scores.Values.Sum() >= 2)
                 {
                     // aan het eind weer de lobby in
                     Netwerk.Gebeurtenis(Netwerk.G_LOBBY, Stappen, null);
@@ -671,12 +671,12 @@ namespace GDF_shockwave
             NetAankondigen();
             byte[] hostpakket = null;
             if (Stappen % Math.Max(1, NetwerkSpel.StappenPerUpdate) == 0) {
-                var tss = Alle<Tank>().Where(t => t.NetId != 0).ToList();
+                var tanks = Alle<Tank>().Where(t => t.NetId != 0).ToList();
                 var w = new PakketSchrijver();
                 w.Byte(Netwerk.INHOUD_TANKS);
                 w.Byte(NetwerkSpel.StappenPerUpdate);
-                w.Byte(tss.Count);
-                foreach (var t in tss) t.SchrijfMoment(w);
+                w.Byte(tanks.Count);
+                foreach (var t in tanks) t.SchrijfMoment(w);
                 hostpakket = w.Klaar();
             }
             Netwerk.HostVerstuur(Netwerk.KAMER_SPEL, Stappen, hostpakket);
@@ -687,13 +687,13 @@ namespace GDF_shockwave
         protected override void VerwerkGebeurtenissen()
         {
             if (!IsNetwerkClient) return;
-            var hostverbeeldt = Netwerk.Gebeurtenissen.Any(e => e[0] == Netwerk.G_START || e[0] == Netwerk.G_LOBBY);
+            var startOfVertrek = Netwerk.Gebeurtenissen.Any(e => e[0] == Netwerk.G_START || e[0] == Netwerk.G_LOBBY);
             while (Netwerk.Gebeurtenissen.Count > 0)
             {
                 var r = new PakketLezer(Netwerk.Gebeurtenissen.Peek());
                 var soort = r.Byte();
-                var hoorAlsStap = r.Int();
-                if (!hostverbeeldt && hoorAlsStap > NetTekenStap) return;
+                var gebeurtenisStap = r.Int();
+                if (!startOfVertrek && gebeurtenisStap > NetTekenStap) return;
                 Netwerk.Gebeurtenissen.Dequeue();
                 switch (soort) {
                     case Netwerk.G_START:
@@ -707,14 +707,14 @@ namespace GDF_shockwave
                         LeesUitslag(r, this);
                         break;
                     case Netwerk.G_NIEUW: {
-                        if (NetMaak(r, hoorAlsStap) is TankStuk st && st.bestuurder == Netwerk.MijnId) {
+                        if (NetMaak(r, gebeurtenisStap) is TankStuk st && st.bestuurder == Netwerk.MijnId) {
                             var me = Alle<Tank>().FirstOrDefault(t => t.bestuurder == Netwerk.MijnId);
                             CameraNaVal(st, me, me != null ? 50 : 100);
                         }
                         break;
                     }
                     case Netwerk.G_STAAT:
-                        NetStaat(r, hoorAlsStap);
+                        NetStaat(r, gebeurtenisStap);
                         break;
                     case Netwerk.G_WEG:
                         NetWeg(r);

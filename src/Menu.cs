@@ -11,7 +11,7 @@ using static GDF_shockwave.G;
 
 public class Menu : SpelRoom
 {
-	private int number;
+	private int selected_tank;
 	private static readonly string[] pagina = new string[]{ "TANK SETTINGS", "MAP SETTINGS", "OPONENT SETTINGS", "CAMPAIGN", "QUICK GAME",
 	                                                        "CUSTOM GAME", "RACE", "NETWORK GAME", "NETWORK SETTINGS"};
 	internal static readonly string[] tanks = new string[]{ "A", "B", "C", "D"};
@@ -91,8 +91,8 @@ public class Menu : SpelRoom
 
 		if (choise < 0) choise = AantalKeuzes;
 		if (choise > AantalKeuzes) choise = 0;
-		if (number == 4) number = 0;
-		if (number == -1) number = 3;
+		if (selected_tank == 4) selected_tank = 0;
+		if (selected_tank == -1) selected_tank = 3;
 
 		if (gekozen_map == 6) gekozen_map = 0;
 		if (gekozen_map == -1) gekozen_map = 5;
@@ -120,14 +120,14 @@ public class Menu : SpelRoom
 
 		if (keyboard_check_pressed(RETURN) && choise_level0 == 7)
 		{
-			NetwerkSpel.MijnTankType = number;
+			NetwerkSpel.MijnTankType = selected_tank;
 			GotoRoom(typeof(NetwerkLobby));
 			return;
 		}
 		else
 		if (keyboard_check_pressed(RETURN))
 		{
-			G.speel_tank = number;
+			G.speel_tank = selected_tank;
 			if (G.gameStyle == 0)
 				GotoRoom(typeof(Briefing));
 			else Spelconfiguratie.scr_configure_Room(gameStyle, quickGameStyleNumber, gekozen_map, G.currentCampaignLevel);
@@ -161,7 +161,7 @@ public class Menu : SpelRoom
 		switch (choise_level0)
 		{
 			case 0: // tank settings
-				if (choise == 1) number += d;
+				if (choise == 1) selected_tank += d;
 				if (choise == 2) { Geluid.MuziekAan = !Geluid.MuziekAan; BewaarVoortgang(); }
 				break;
 			case 1: // map settings
@@ -195,10 +195,10 @@ public class Menu : SpelRoom
 		switch (choise_level0)
 		{
 			case 0: // tank instellingen
-				DrawButton(s, "k1", xx + 30, yy + 90, choise == 1, alpha, "TYPE", tanks[number], "selectbutton", 250, 100);
+				DrawButton(s, "k1", xx + 30, yy + 90, choise == 1, alpha, "TYPE", tanks[selected_tank], "selectbutton", 250, 100);
 				DrawButton(s, "k2", xx + 30, yy + 90 + 113, choise == 2, alpha, "MUSIC", Geluid.MuziekAan ? "ON" : "OFF", "selectbutton", 250, 100);
 
-				s.Plaatje("tankplaatje", "back_tank" + (number + 1).ToString() + ".png", 1024 - xx - 394, xx + 36, 394, 435,
+				s.Plaatje("tankplaatje", "back_tank" + (selected_tank + 1).ToString() + ".png", 1024 - xx - 394, xx + 36, 394, 435,
 				          Gm.c_white, alpha, 5);
 				break;
 			case 1: // map instellingen
@@ -219,7 +219,7 @@ public class Menu : SpelRoom
 			case 4: // quick game
 				DrawButton(s, "k1", xx + 30, yy + 90, choise == 1, alpha, "TYPE", Spelconfiguratie.QuickGames[quickGameStyleNumber], "selectbutton", 250, 100);
 				break;
-			case 5: // ganademenu
+			case 5: // custom teams
 				string number_tekst = number_of_teams >= 2 ? number_of_teams.ToString() : "NONE";
 				DrawButton(s, "k1", xx + 30, yy + 90, choise == 1, alpha, "TEAMS", number_tekst, "selectbutton", 250, 100);
 

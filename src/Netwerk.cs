@@ -625,9 +625,9 @@ namespace GDF_shockwave
 					return "Onbekend adres: " + adres;
 			}
 
-			string fout2 = MaakSocket( 0 );
-			if ( fout2 != null )
-				return fout2;
+			string fout = MaakSocket( 0 );
+			if ( fout != null )
+				return fout;
 			Rol = NetRol.Klant;
 			hostAdres = new System.Net.IPEndPoint( ip, POORT );
 			aanmeldenBegin = Klok;

@@ -32,7 +32,7 @@ public class Program
         for (int i = 0; i < args.Length; i++)
         {
             // Het argument na de optie, of "0" als er geen meer volgt
-            string argumentNaPnt = i + 1 < args.Length ? args[i + 1] : "0";
+            string argumentNaOptie = i + 1 < args.Length ? args[i + 1] : "0";
             if (args[i] == "--klein")
             {
                 Game.Settings.ResolutionWidth = 640;
@@ -41,20 +41,20 @@ public class Program
 
             if (args[i] == "--naam")
             {
-                NetwerkSpel.MijnNaam = argumentNaPnt;
+                NetwerkSpel.MijnNaam = argumentNaOptie;
             }
 
             if (args[i] == "--quick")
             {
                 G.gameStyle = 1;
-                G.quickGameStyleNumber = int.Parse(argumentNaPnt);
+                G.quickGameStyleNumber = int.Parse(argumentNaOptie);
                 doel = typeof(Level);
             }
 
             if (args[i] == "--custom")
             {
                 G.gameStyle = 2;
-                G.gekozen_map = int.Parse(argumentNaPnt);
+                G.gekozen_map = int.Parse(argumentNaOptie);
                 doel = typeof(Level);
             }
 
@@ -67,7 +67,7 @@ public class Program
             if (args[i] == "--campagne")
             {
                 G.gameStyle = 0;
-                G.currentCampaignLevel = int.Parse(argumentNaPnt);
+                G.currentCampaignLevel = int.Parse(argumentNaOptie);
                 doel = typeof(Level);
             }
 
@@ -81,7 +81,7 @@ public class Program
             if (args[i] == "--nethost")
             {
                 NetwerkLobby.TestRol = "host";
-                NetwerkLobby.TestSpelers = (int.TryParse(argumentNaPnt, out int n) && n >= 2) ? n : 2;
+                NetwerkLobby.TestSpelers = (int.TryParse(argumentNaOptie, out int n) && n >= 2) ? n : 2;
                 if (NetwerkSpel.MijnNaam == "") NetwerkSpel.MijnNaam = "Host";
                 doel = typeof(NetwerkLobby);
             }
@@ -90,7 +90,7 @@ public class Program
             if (args[i] == "--netjoin")
             {
                 NetwerkLobby.TestRol = "join";
-                NetwerkLobby.TestIp = argumentNaPnt;
+                NetwerkLobby.TestIp = argumentNaOptie;
                 if (NetwerkSpel.MijnNaam == "") NetwerkSpel.MijnNaam = "Client";
                 doel = typeof(NetwerkLobby);
             }

@@ -385,19 +385,19 @@ namespace GDF_shockwave
         private static void scr_configure_CustomGame(Level level)
         {
             scr_placeUpgradesByMode(level, G.upgradeamountmode);
-            int totalTeams = 0;
+            int totalTanks = 0;
             for (int team = 1; team <= G.number_of_teams; team++)
             {
                 for (int tankType = 1; tankType < 5; tankType++)
                 {
-                    totalTeams += G.team_tanks[team, tankType];
+                    totalTanks += G.team_tanks[team, tankType];
                 }
             }
-            if (totalTeams == 0)
+            if (totalTanks == 0)
             {
                 return;
             }
-            double segment = 360.0 / totalTeams;
+            double segment = 360.0 / totalTanks;
             FaceDirection face = level.instance_find<FaceDirection>(0);
             int nummer = 0;
 

@@ -340,8 +340,8 @@ namespace GDF_shockwave
                 y2 = (Room.RoomHoogte / 2 + Room.RoomHoogte / 2 + y + y) / 4;
             }
 
-            UpgradePower ave = instance_nearest<UpgradePower>(x2, y2);
-            doelwit = ave;
+            UpgradePower dichtste = instance_nearest<UpgradePower>(x2, y2);
+            doelwit = dichtste;
             rammen = true;
         }
 
@@ -364,14 +364,14 @@ namespace GDF_shockwave
                 y2 = (Room.RoomHoogte / 2 + Room.RoomHoogte / 2 + y + y) / 4;
             }
 
-            UpgradeWapen ave = instance_nearest<UpgradeWapen>(x2, y2);
+            UpgradeWapen dichtste = instance_nearest<UpgradeWapen>(x2, y2);
 
             if (doelwit != null && doelwit.Bestaat &&
                 (doelwit is UpgradeWapen))
             {
                 // Relatieve aantrekkingskracht doelwit zelf bepalen
                 if (Gm.point_distance(x, y, doelwit.x, doelwit.y) >
-                    1.5 * Gm.point_distance(x, y, ave.x, ave.y))
+                    1.5 * Gm.point_distance(x, y, dichtste.x, dichtste.y))
                 {
                     doelwit = null;
                 }
@@ -381,10 +381,10 @@ namespace GDF_shockwave
                 doelwit = null;
             }
 
-            // ave is nearest, dan moet hij daar hebben
+            // de dichtste: daar moet hij heen
             if (doelwit == null || !(doelwit is UpgradeWapen))
             {
-                doelwit = ave;
+                doelwit = dichtste;
                 rammen = true;
             }
         }

@@ -62,23 +62,23 @@ public class TankModel
         // Kleur van de opbouw van de tank:
         Urho.Color kleur = Gm.c_yellow;
         // Nummer van de textuur
-        int snelheidsKleur = 1;
+        int textuurNummer = 1;
         switch (textuur)
         {
-            case 2: kleur = Gm.c_yellow; snelheidsKleur = 1; break;
-            case 1: kleur = Gm.c_green; snelheidsKleur = 2; break;
-            case 3: kleur = Gm.c_aqua; snelheidsKleur = 3; break;
-            case 4: kleur = Gm.c_blue; snelheidsKleur = 4; break;
-            case 5: kleur = Gm.c_purple; snelheidsKleur = 5; break;
-            case 6: kleur = Gm.c_red; snelheidsKleur = 6; break;
-            case 7: kleur = Gm.c_yellow; snelheidsKleur = 7; break;
-            case 8: kleur = Gm.c_green; snelheidsKleur = 8; break;
-            case 9: kleur = Gm.c_aqua; snelheidsKleur = 9; break;
-            case 10: kleur = Gm.c_blue; snelheidsKleur = 10; break;
-            case 11: kleur = Gm.c_purple; snelheidsKleur = 11; break;
-            case 12: kleur = Gm.c_red; snelheidsKleur = 12; break;
+            case 2: kleur = Gm.c_yellow; textuurNummer = 1; break;
+            case 1: kleur = Gm.c_green; textuurNummer = 2; break;
+            case 3: kleur = Gm.c_aqua; textuurNummer = 3; break;
+            case 4: kleur = Gm.c_blue; textuurNummer = 4; break;
+            case 5: kleur = Gm.c_purple; textuurNummer = 5; break;
+            case 6: kleur = Gm.c_red; textuurNummer = 6; break;
+            case 7: kleur = Gm.c_yellow; textuurNummer = 7; break;
+            case 8: kleur = Gm.c_green; textuurNummer = 8; break;
+            case 9: kleur = Gm.c_aqua; textuurNummer = 9; break;
+            case 10: kleur = Gm.c_blue; textuurNummer = 10; break;
+            case 11: kleur = Gm.c_purple; textuurNummer = 11; break;
+            case 12: kleur = Gm.c_red; textuurNummer = 12; break;
         }
-        string t = "tex_tank_color" + snelheidsKleur + ".png";
+        string t = "tex_tank_color" + textuurNummer + ".png";
 
         switch (type)
         {

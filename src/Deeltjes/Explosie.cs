@@ -28,12 +28,12 @@ public class Explosie : GmObject
 
     public override void LeesAanmaak(PakketLezer r)
     {
-        var soort = Configureer(r.Byte() - 1);
+        var bereik = Configureer(r.Byte() - 1);
         alk = r.Byte();
         if (type >= 0 && Room is Level lvl)
         {
-            var d0 = Gm.point_distance(x, y, lvl.CameraX, lvl.CameraY);
-            Geluid.play_explosion(type, soort, d0);
+            var afstand = Gm.point_distance(x, y, lvl.CameraX, lvl.CameraY);
+            Geluid.play_explosion(type, bereik, afstand);
         }
     }
 
@@ -48,18 +48,18 @@ public class Explosie : GmObject
     public static Explosie Maak(SpelRoom room, double x, double y, int soort)
     {
         var exp = room.Maak<Explosie>(x, y);
-        var speedup = exp.Configureer(soort);
+        var bereik = exp.Configureer(soort);
         if (soort >= 0 && room is Level lvl)
         {
-            var d0 = Gm.point_distance(x, y, lvl.CameraX, lvl.CameraY);
-            Geluid.play_explosion(soort, speedup, d0);
+            var afstand = Gm.point_distance(x, y, lvl.CameraX, lvl.CameraY);
+            Geluid.play_explosion(soort, bereik, afstand);
         }
         return exp;
     }
 
     private double Configureer(int soort)
     {
-        double speedup = 0;
+        double bereik = 0;
         switch (soort)
         {
             case -1:
@@ -75,7 +75,7 @@ public class Explosie : GmObject
                 hstrength = 2;
                 vstrength = 4;
                 color = Gm.c_white;
-                speedup = 1000;
+                bereik = 1000;
                 break;
             case 1:
                 length = 2;
@@ -84,7 +84,7 @@ public class Explosie : GmObject
                 hstrength = 2.5;
                 vstrength = 5;
                 color = Gm.c_white;
-                speedup = 1000;
+                bereik = 1000;
                 break;
             case 2:
                 length = 4;
@@ -92,7 +92,7 @@ public class Explosie : GmObject
                 hstrength = 3;
                 vstrength = 5;
                 color = Gm.c_white;
-                speedup = 1300;
+                bereik = 1300;
                 break;
             case 3:
                 length = 6;
@@ -100,7 +100,7 @@ public class Explosie : GmObject
                 hstrength = 2;
                 vstrength = 5;
                 color = Gm.c_red;
-                speedup = 1400;
+                bereik = 1400;
                 break;
             case 4:
                 length = 6;
@@ -108,7 +108,7 @@ public class Explosie : GmObject
                 hstrength = 2.5;
                 vstrength = 5.7;
                 color = Gm.c_yellow;
-                speedup = 1500;
+                bereik = 1500;
                 break;
             case 5:
                 length = 2;
@@ -116,7 +116,7 @@ public class Explosie : GmObject
                 hstrength = 6;
                 vstrength = 20;
                 color = Gm.c_purple;
-                speedup = 1800;
+                bereik = 1800;
                 break;
             case 6:
                 length = 10;
@@ -124,7 +124,7 @@ public class Explosie : GmObject
                 hstrength = 2;
                 vstrength = 6;
                 color = Gm.c_red;
-                speedup = 2000;
+                bereik = 2000;
                 break;
             case 7:
                 length = 7;
@@ -132,7 +132,7 @@ public class Explosie : GmObject
                 hstrength = 3.5;
                 vstrength = 8.5;
                 color = Gm.c_blue;
-                speedup = 2200;
+                bereik = 2200;
                 break;
             case 8:
                 length = 8;
@@ -140,11 +140,11 @@ public class Explosie : GmObject
                 hstrength = 4;
                 vstrength = 10;
                 color = Gm.c_black;
-                speedup = 2600;
+                bereik = 2600;
                 break;
         }
         this.type = soort;
-        return speedup;
+        return bereik;
     }
 
     public override void Stap()
