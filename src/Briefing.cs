@@ -1,8 +1,4 @@
 using Urho;
-using Urho.Actions;
-using Urho.Gui;
-using Urho.Shapes;
-using Urho.Urho2D;
 
 namespace GDF_shockwave;
 

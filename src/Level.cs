@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Text.Json;
 using Urho;
-using Urho.Gui;
 using GDF;
 using Math = System.Math;
 

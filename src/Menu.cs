@@ -1,6 +1,5 @@
 namespace GDF_shockwave;
 using static System.Math;
-using static Urho.Input;
 using static Urho.Key;
 using System;
 using Color=Urho.Color;
@@ -62,27 +61,27 @@ public class Menu : SpelRoom
 	{
 		if (afsluitenVragen)
 		{
-			if (keyboard_check_pressed(RETURN) || keyboard_check_pressed(Y))
+			if (keyboard_check_pressed(Return) || keyboard_check_pressed(Y))
 				GDF.Game.Exit();
-			if (keyboard_check_pressed(ESC) || keyboard_check_pressed(N))
+			if (keyboard_check_pressed(Esc) || keyboard_check_pressed(N))
 				afsluitenVragen = false;
 			return;
 		}
 
-		if (keyboard_check_pressed(UP)) 
+		if (keyboard_check_pressed(Up)) 
 		{
 			choise += -1;
 			if (choise_level0 == 5 && choise == 2 && number_of_teams < 2) choise = 1;
 		}
-		if (keyboard_check_pressed(DOWN))  
+		if (keyboard_check_pressed(Down))  
 		{
 			choise += +1;
 			if (choise_level0 == 5 && choise == 2 && number_of_teams < 2) choise = 3;
 		}
 
 		int d = 0;
-		if (keyboard_check_pressed(LEFT))  d = -1;
-		if (keyboard_check_pressed(RIGHT)) d = 1;
+		if (keyboard_check_pressed(Left))  d = -1;
+		if (keyboard_check_pressed(Right)) d = 1;
 		if (d != 0) Verander(d);
 
 		// onderste en bovenste menu
@@ -118,14 +117,14 @@ public class Menu : SpelRoom
 		if (choise_level0 == 5) gameStyle = 2;
 		if (choise_level0 == 6) gameStyle = 3;
 
-		if (keyboard_check_pressed(RETURN) && choise_level0 == 7)
+		if (keyboard_check_pressed(Return) && choise_level0 == 7)
 		{
 			NetwerkSpel.MijnTankType = selected_tank;
 			GotoRoom(typeof(NetwerkLobby));
 			return;
 		}
 		else
-		if (keyboard_check_pressed(RETURN))
+		if (keyboard_check_pressed(Return))
 		{
 			G.speel_tank = selected_tank;
 			if (G.gameStyle == 0)
@@ -134,7 +133,7 @@ public class Menu : SpelRoom
 			return;
 		}
 
-		if (keyboard_check_pressed(ESC))
+		if (keyboard_check_pressed(Esc))
 			afsluitenVragen = true;
 
 		// animatie eerste deel

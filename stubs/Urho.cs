@@ -42,8 +42,6 @@ namespace Urho
     /// </summary>
     public class Input
     {
-        public const Key RETURN = Key.Return, ESC = Key.Esc, UP = Key.Up, DOWN = Key.Down, LEFT = Key.Left, RIGHT = Key.Right;
-
         private readonly HashSet<Key> vast = new(), gedrukt = new();
 
         public bool GetKey(Key toets) => vast.Contains(toets) || gedrukt.Contains(toets);
@@ -59,9 +57,3 @@ namespace Urho
         internal void Leeg() { vast.Clear(); gedrukt.Clear(); }
     }
 }
-
-// Namespaces the game's files name without using a type from them.
-namespace Urho.Actions { internal static class Leeg { } }
-namespace Urho.Gui { internal static class Leeg { } }
-namespace Urho.Shapes { internal static class Leeg { } }
-namespace Urho.Urho2D { internal static class Leeg { } }
