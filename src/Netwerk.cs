@@ -313,7 +313,7 @@ namespace GDF_shockwave
 
 			// Wat hij indrukt
 			public byte Toetsen;   // Ingedrukt op het moment van de laatste brief
-			public byte Getikt;    // Sinds die brief ingedrukt geweest: een tik (schieten/mijn/onderzeeër) telt ook dan nog
+			public byte Getikt;    // Sinds die brief ingedrukt geweest: een tik (schieten) telt ook dan nog
 
 			// De speciaal-toets
 			public int SpeciaalTeller = -1; // De hoogste die we hebben gezien: -1 = nog geen

@@ -169,7 +169,7 @@ namespace GDF_shockwave
         }
 
         // ------------------------------------------------------------------
-        //  GML: scr_MaakTank voor `aantal` tanks, opgeslagen in _G.createdTanks;
+        //  GML: scr_MaakTank voor `aantal` tanks, opgeslagen in G.createdTanks;
         //  scr_Tank(nummer, config, ai, ...) configureert tank `nummer` uit die lijst.
         // ------------------------------------------------------------------
         public static void MaakTanks(Level level, int aantal)
