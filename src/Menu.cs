@@ -219,8 +219,8 @@ public class Menu : SpelRoom
 				DrawButton(s, "k1", xx + 30, yy + 90, choise == 1, alpha, "TYPE", Spelconfiguratie.QuickGames[quickGameStyleNumber], "selectbutton", 250, 100);
 				break;
 			case 5: // custom teams
-				string number_tekst = number_of_teams >= 2 ? number_of_teams.ToString() : "NONE";
-				DrawButton(s, "k1", xx + 30, yy + 90, choise == 1, alpha, "TEAMS", number_tekst, "selectbutton", 250, 100);
+				string teams_tekst = number_of_teams >= 2 ? number_of_teams.ToString() : "NONE";
+				DrawButton(s, "k1", xx + 30, yy + 90, choise == 1, alpha, "TEAMS", teams_tekst, "selectbutton", 250, 100);
 
 				if (number_of_teams >= 2)
 					DrawButton(s, "k2", xx + 30, yy + 90 + 113, choise == 2, alpha, "SEL. TEAM", selected_team.ToString(), "selectbutton", 250, 100);

@@ -22,8 +22,7 @@ public class Muur(uint id) : GmObject(id)
 
     public override void LeesAanmaak(PakketLezer r)
     {
-        bool hz = r.Bool();
-        Zet(hz, r.Float());
+        Zet(r.Bool(), r.Float());
     }
 
     public void Zet(bool horizontaal, double lengte)

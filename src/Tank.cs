@@ -425,9 +425,9 @@ namespace GDF_shockwave
             // Bepaal de afstand
             double dist = Gm.point_distance(x, y, t_target.x, t_target.y);
             // Bepaal voorgesloten positie
-            double vsp = dist / bulletspeed;
-            aimposx = t_target.x + t_target.hspeed * vsp;
-            aimposy = t_target.y + t_target.vspeed * vsp;
+            double vliegtijd = dist / bulletspeed;
+            aimposx = t_target.x + t_target.hspeed * vliegtijd;
+            aimposy = t_target.y + t_target.vspeed * vliegtijd;
             // Stuur de ondersteuningswielen naar die positie
             return Gm.point_direction(x, y, aimposx, aimposy);
         }
@@ -449,35 +449,35 @@ namespace GDF_shockwave
             // Als je niet met energieniveaus speelt, mag iedereen altijd
             if (G.gameStyle == 3) return true;
 
-            double levelmag = 6 * 128.0;
-            if (soort == 1) levelmag = 1 * 128.0 / 2;
-            if (soort == 2) levelmag = 2 * 128.0 / 2;
-            if (soort == 3) levelmag = 4 * 128.0 / 2;
-            if (soort == 4) levelmag = 6 * 128.0 / 2;
-            if (soort == 5) levelmag = 8 * 128.0 / 2;
+            double randafstand = 6 * 128.0;
+            if (soort == 1) randafstand = 1 * 128.0 / 2;
+            if (soort == 2) randafstand = 2 * 128.0 / 2;
+            if (soort == 3) randafstand = 4 * 128.0 / 2;
+            if (soort == 4) randafstand = 6 * 128.0 / 2;
+            if (soort == 5) randafstand = 8 * 128.0 / 2;
             Tank doelwittank = Doel as Tank;
             if (doelwittank != null)
             {
-                if (doelwittank.type == 0) levelmag *= 1.25;
-                if (doelwittank.type == 1) levelmag *= 1.30;
-                if (doelwittank.type == 2) levelmag *= 1.35;
+                if (doelwittank.type == 0) randafstand *= 1.25;
+                if (doelwittank.type == 1) randafstand *= 1.30;
+                if (doelwittank.type == 2) randafstand *= 1.35;
             }
             double onder = target.y;
             double boven = Room.RoomHoogte - onder;
             double links = target.x;
             double rechts = Room.RoomBreedte - links;
-            double uhoog = y;
-            double bhoog = Room.RoomHoogte - y;
-            double lhoog = x;
-            double rhoog = Room.RoomBreedte - x;
+            double eigenOnder = y;
+            double eigenBoven = Room.RoomHoogte - y;
+            double eigenLinks = x;
+            double eigenRechts = Room.RoomBreedte - x;
 
-            if (onder < levelmag && onder < uhoog)
+            if (onder < randafstand && onder < eigenOnder)
                 return true;
-            if (boven < levelmag && boven < bhoog)
+            if (boven < randafstand && boven < eigenBoven)
                 return true;
-            if (links < levelmag && links < lhoog)
+            if (links < randafstand && links < eigenLinks)
                 return true;
-            if (rechts < levelmag && rechts < rhoog)
+            if (rechts < randafstand && rechts < eigenRechts)
                 return true;
             return false;
         }

@@ -78,10 +78,10 @@ public abstract class Upgrade(uint id) : GmObject(id)
             schaduw = new Onderdeel(Vorm.Blok, -4, -4, -1, +4, +4, +1, "tex_laser.png").Kleur(Gm.c_black, 0.5);
         }
 
-        double hh = TekenHoek(hoek - 1, hoek);
+        double tekenHoek = TekenHoek(hoek - 1, hoek);
         
-        kist.Plaats(tekenX + 4, tekenY + 4, tekenZ, hh);
-        schaduw.Plaats(tekenX + 4, tekenY + 4, 0, hh);
+        kist.Plaats(tekenX + 4, tekenY + 4, tekenZ, tekenHoek);
+        schaduw.Plaats(tekenX + 4, tekenY + 4, 0, tekenHoek);
     }
 
     protected override void Opruimen()
