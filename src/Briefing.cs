@@ -58,7 +58,7 @@ public class Briefing : SpelRoom
         naamInvoer.BorderThickness = 3;
         naamInvoer.TextOffset = new Vector2(14, 6);
         naamInvoer.MaxChars = 20;
-        naamInvoer.GetText2d().SetFont("ArchivoBlack-Regular.ttf", Scherm.Punten(18));
+        naamInvoer.GetText2d().SetFont(Scherm.LETTERTYPE, Scherm.Punten(18));
         naamInvoer.GetText2d().SetColor(Gm.c_white);
     }
 
@@ -140,68 +140,67 @@ public class Briefing : SpelRoom
 
     protected override void Teken()
     {
-        var sch = scherm;
         var groen = MenuTekenen.Donkergroen;
         var lichtgroen = MenuTekenen.Lichtgroen;
 
         // Kader met titel
-        MenuTekenen.DrawMenuSurrounding(sch, "CAMPAIGN");
+        MenuTekenen.DrawMenuSurrounding(scherm, "CAMPAIGN");
 
-        sch.Plaatje("infobox", "spr_infobox_0.png", 50, 113, 924, 199, Gm.c_white, 1, 3);
+        scherm.Plaatje("infobox", "spr_infobox_0.png", 50, 113, 924, 199, Gm.c_white, 1, 3);
 
         // Titel
-        sch.Tekst("nieuws_titel", "NIEUWS", 512, 109, 24, groen, 1, true, 6);        
+        scherm.Tekst("nieuws_titel", "NIEUWS", 512, 109, 24, groen, 1, true, 6);        
 
         // Nieuws
         for (int i = 0; i < nieuws.Count; i++)
         {
             Urho.Color color = belangrijk[i] ? Gm.make_color_rgb(0xff, 0x8f, 0x8c) : lichtgroen;
-            sch.Tekst("nieuws" + i, nieuws[i], 66, 154 + (i * 24), 14, color, 1, false, 6);
+            scherm.Tekst("nieuws" + i, nieuws[i], 66, 154 + (i * 24), 14, color, 1, false, 6);
         }
 
         // Sterren
-        sch.Plaatje("sterrenbalk", "spr_sterren_0.png", 50, 337, 924, 146, Gm.c_white, 1, 3);
-        sch.Tekst("sterren_titel", "STERREN", 512, 333, 24, groen, 1, true, 6);
+        scherm.Plaatje("sterrenbalk", "spr_sterren_0.png", 50, 337, 924, 146, Gm.c_white, 1, 3);
+        scherm.Tekst("sterren_titel", "STERREN", 512, 333, 24, groen, 1, true, 6);
 
         const int ster_xc = 102;
         for (int i = 0; i < G.currentAmountOfStars && i < 12; i++)
         {
             string ster = i < G.currentAmountOfUsedStars ? "spr_ster_0.png" : "spr_starSELECTED_0.png";
-            sch.Plaatje("ster" + i, ster, ster_xc + 74 * i - 28, 396, 57, 56, Gm.c_white, 1, 5);
+            scherm.Plaatje("ster" + i, ster, ster_xc + 74 * i - 28, 396, 57, 56, Gm.c_white, 1, 5);
         }
 
         // Upgradevakken
-        sch.Plaatje("upgradebox1", "spr_upgradebox_0.png", 50, 508, 440, 209, Gm.c_white, 1, 3);
-        sch.Plaatje("upgradebox2", "spr_upgradebox_0.png", 534, 508, 440, 209, Gm.c_white, 1, 3);
-        sch.Tekst("upgrade_titel1", "WAPEN UPGRADES", 270, 504, 24, groen, 1, true, 6);
-        sch.Tekst("upgrade_titel2", "POWER UPGRADES", 754, 504, 24, groen, 1, true, 6);
+        scherm.Plaatje("upgradebox1", "spr_upgradebox_0.png", 50, 508, 440, 209, Gm.c_white, 1, 3);
+        scherm.Plaatje("upgradebox2", "spr_upgradebox_0.png", 534, 508, 440, 209, Gm.c_white, 1, 3);
+        scherm.Tekst("upgrade_titel1", "WAPEN UPGRADES", 270, 504, 24, groen, 1, true, 6);
+        scherm.Tekst("upgrade_titel2", "POWER UPGRADES", 754, 504, 24, groen, 1, true, 6);
 
         // Omkaderde aantal maximale upgrades
-        sch.Plaatje("box_rood", "spr_box_0.png", 358, 586, 103, 91, Gm.c_red, 1, 5);
-        sch.Plaatje("box_geel", "spr_box_0.png", 562, 586, 103, 91, Gm.c_yellow, 1, 5);
+        scherm.Plaatje("box_rood", "spr_box_0.png", 358, 586, 103, 91, Gm.c_red, 1, 5);
+        scherm.Plaatje("box_geel", "spr_box_0.png", 562, 586, 103, 91, Gm.c_yellow, 1, 5);
         
-        sch.Tekst("max_wapen", G.currentMaxUpgradesWeapon.ToString(), 307, 593, 40, lichtgroen, 1, true, 6);
-        sch.Tekst("max_power", G.currentMaxUpgradesVarious.ToString(), 717, 593, 40, lichtgroen, 1, true, 6);
+        scherm.Tekst("max_wapen", G.currentMaxUpgradesWeapon.ToString(), 307, 593, 40, lichtgroen, 1, true, 6);
+        scherm.Tekst("max_power", G.currentMaxUpgradesVarious.ToString(), 717, 593, 40, lichtgroen, 1, true, 6);
 
         bool beschikbaar = G.currentAmountOfStars > G.currentAmountOfUsedStars;
 
         // Keuzevak voor wapen upgrades (alleen geselecteerd als er sterren over zijn)
-        sch.Plaatje("kies1",
+        scherm.Plaatje("kies1",
             beschikbaar && selected_upgrade == 0 ? "spr_actupgradeSELECTED_0.png" : "spr_actupgrade_0.png",
             85, 578, 104, 104, Gm.c_white, 1, 5);
         // Keuzevak voor power upgrades (alleen geselecteerd als er sterren over zijn)
-        sch.Plaatje("kies2",
+        scherm.Plaatje("kies2",
             beschikbaar && selected_upgrade == 1 ? "spr_actupgradeSELECTED_0.png" : "spr_actupgrade_0.png",
             835, 578, 104, 104, Gm.c_white, 1, 5);
 
         // Naam invoer: eerste keer spelen
         if (naamInvoer != null)
         {
-            sch.Rechthoek("naam_vlak", 262, 340, 762, 490, Gm.c_black, 0.9, 14);
-            sch.Kader("naam_kader", 262, 340, 762, 490, lichtgroen, 1, 15);
-            sch.Tekst("naam_vraag", "Vul uw naam in", 512, 360, 18, lichtgroen, 1, true, 16);
+            scherm.Rechthoek("naam_vlak", 262, 340, 762, 490, Gm.c_black, 0.9, 14);
+            scherm.Kader("naam_kader", 262, 340, 762, 490, lichtgroen, 1, 15);
+            scherm.Tekst("naam_vraag", "Vul uw naam in", 512, 360, 18, lichtgroen, 1, true, 16);
         }
 
-        sch.Einde();
+        scherm.Einde();
     }
 }
