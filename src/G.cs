@@ -167,7 +167,7 @@ namespace GDF_shockwave
 
         public static double cameraalk1 = 0;
         public static double cameraalk2 = 0;
-        public static double cameraddirection = 15;
+        public static double cameradirection = 15;
 
         public static int speel_tank = -1;
         public static int gekozen_map = 2;

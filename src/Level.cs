@@ -70,7 +70,7 @@ namespace GDF_shockwave
                 _tank_camera = tank_toShowAfter;
             }
 
-            G.cameraddirection += 0.2;
+            G.cameradirection += 0.2;
             G.cameraalk1 += 0.015;
             G.cameraalk2 += 0.006;
             zz = 10 + RoomBreedte / 4 + RoomBreedte / 4 * Math.Sin(G.cameraalk2);
@@ -144,7 +144,7 @@ namespace GDF_shockwave
                 dz = 0;
             }
             else if (_tank_camera == null) {
-                var dir = G.cameraddirection - 0.2 * (1 - alp);
+                var dir = G.cameradirection - 0.2 * (1 - alp);
                 var alk1 = G.cameraalk1 - 0.015 * (1 - alp);
                 var alk2 = G.cameraalk2 - 0.006 * (1 - alp);
                 var z = 10 + RoomBreedte / 4 + RoomBreedte / 4 * Math.Sin(alk2);
@@ -299,7 +299,7 @@ namespace GDF_shockwave
                 netEpoch = Netwerk.KlantEpoch;
             }
             else LaadRoom(G.level);
-            Size = Vector3.One * (float)(2 * (Math.Max(RoomBreedte, RoomHoogte) + 12000) / 16);
+            Size = Vector3.One * (float)(2 * (Math.Max(RoomBreedte, RoomHoogte) + 12000) / Gm.SCHAAL);
             Light.Color = new Color(1f, 0.97f, 0.85f);
             Light.Direction = new Vector3(0.35f, -1f, 0.25f);
             Light.Brightness = 0.75f;
