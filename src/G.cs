@@ -141,9 +141,9 @@ namespace GDF_shockwave
         // spelmodus
         // ================================================================
 
-        /// <summary>0 = campagne, 1 = snel, 2 = oefenen.</summary>
+        /// <summary>0 = campagne, 1 = snel, 2 = oefenen, 3 = race, 4 = netwerk.</summary>
         public static int gameStyle = 1;
-        /// <summary>Het aantal tanks als het een snel spel is.</summary>
+        /// <summary>Het soort snel spel (Spelconfiguratie.QuickGames).</summary>
         public static int quickGameStyleNumber = 0;
         /// <summary>Het huidige campagne-level.</summary>
         public static int currentCampaignLevel = 1;

@@ -226,7 +226,7 @@ namespace GDF_shockwave
         /// <summary>Het gedrag van dit object.</summary>
         public Gedrag Gedrag { get; internal set; }
 
-        /// <summary>Hoe dit object heet in de netcode.</summary>
+        /// <summary>Wat de netcode van dit object verzendt.</summary>
         public virtual NetSoort NetSoort { get { return NetSoort.Geen; } }
 
         public virtual bool NetWegMelden { get { return true; } }

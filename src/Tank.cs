@@ -180,7 +180,7 @@ namespace GDF_shockwave
             public Action<Tank> Denk;
         }
 
-        // Tabel van truuks
+        // Tabel van persoonlijkheden
         public static readonly Persoonlijkheid[] Persoonlijkheden =
         {
          new Persoonlijkheid {
@@ -417,18 +417,18 @@ namespace GDF_shockwave
             }
         }
               
-        // Bereken voorgesloten positie
+        // Bereken voorgehouden positie
         private double scr_aim(GmObject t_target, double bulletspeed)
         {
             // Bereken de richting om ernaar toe te sturen
 
             // Bepaal de afstand
             double dist = Gm.point_distance(x, y, t_target.x, t_target.y);
-            // Bepaal voorgesloten positie
+            // Bepaal voorgehouden positie
             double vliegtijd = dist / bulletspeed;
             aimposx = t_target.x + t_target.hspeed * vliegtijd;
             aimposy = t_target.y + t_target.vspeed * vliegtijd;
-            // Stuur de ondersteuningswielen naar die positie
+            // De richting naar die positie
             return Gm.point_direction(x, y, aimposx, aimposy);
         }
 

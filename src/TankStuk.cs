@@ -1,7 +1,7 @@
 namespace GDF_shockwave;
 
 /// <summary>
-/// Een onderdeel van het lichaam van de tank, presenteert zich als vorm met textuur.
+/// Een van de vloer gevallen tank: valt verder, getekend als tankmodel, tot ver onder de vloer.
 /// </summary>
 public class TankStuk : GmObject, ICameraDoel
 {
