@@ -102,17 +102,16 @@ namespace GDF_shockwave
         {
             Model.Delete(); // het ingebouwde blok hoort niet bij ons
 
-            var room = (SpelRoom)Game.CurrentRoom;
-            Gedrag = room.nieuwGedrag;
-            room.nieuwGedrag = Gedrag.Rekenen;
+            Gedrag = Room.nieuwGedrag;
+            Room.nieuwGedrag = Gedrag.Rekenen;
 
             // De plek waar het object aangemaakt wordt, staat in de room.
-            x = room.nieuweX;
-            y = room.nieuweY;
+            x = Room.nieuweX;
+            y = Room.nieuweY;
             xprevious = x;
             yprevious = y;
 
-            room.Registreer(this);
+            Room.Registreer(this);
 
             Voorbereiden();
             if (Gedrag == Gedrag.Rekenen)

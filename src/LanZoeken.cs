@@ -54,12 +54,12 @@ public static class LanZoeken
         }
     }
 
-    private static List<System.Net.IPAddress> BroadcastAdressen()
+    private static List<IPAddress> BroadcastAdressen()
     {
         // SHOCKWAVE_LAN: kondig alleen aan op dit adres (bijvoorbeeld 127.0.0.1), niet op het hele netwerk
         var vast = Environment.GetEnvironmentVariable("SHOCKWAVE_LAN");
-        if (!string.IsNullOrEmpty(vast)) return new List<System.Net.IPAddress> { System.Net.IPAddress.Parse(vast) };
-        var lijst = new List<System.Net.IPAddress> { System.Net.IPAddress.Broadcast };
+        if (!string.IsNullOrEmpty(vast)) return new List<IPAddress> { IPAddress.Parse(vast) };
+        var lijst = new List<IPAddress> { IPAddress.Broadcast };
         try
         {
             foreach (var ni in System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces())
@@ -68,11 +68,11 @@ public static class LanZoeken
                 foreach (var adres in ni.GetIPProperties().UnicastAddresses)
                 {
                     if (adres.Address.AddressFamily != AddressFamily.InterNetwork ||
-                        adres.IPv4Mask == null || System.Net.IPAddress.IsLoopback(adres.Address)) continue;
+                        adres.IPv4Mask == null || IPAddress.IsLoopback(adres.Address)) continue;
                     var delen = adres.Address.GetAddressBytes();
                     var masker = adres.IPv4Mask.GetAddressBytes();
                     for (int i = 0; i < 4; ++i) delen[i] = (byte)(delen[i] | ~masker[i]);
-                    var bc = new System.Net.IPAddress(delen);
+                    var bc = new IPAddress(delen);
                     if (!lijst.Contains(bc)) lijst.Add(bc);
                 }
             }

@@ -21,7 +21,7 @@ namespace GDF_shockwave
 	/// </summary>
 	public static class Netwerk
 	{
-		/// <summary>De poort van de host, op alle kanten.</summary>
+		/// <summary>De poort van de host; daarheen sturen de klanten.</summary>
 		public const int POORT = 17777;
 		/// <summary>De poort waarop een spel zich bij het LAN-zoeken meldt.</summary>
 		public const int ZOEKPOORT = 17771;
@@ -307,7 +307,7 @@ namespace GDF_shockwave
 			public byte Id;
 			public System.Net.IPEndPoint Adres;
 			public string Naam = "";
-			public int TankType; // 0-11
+			public int TankType; // 0-3
 			public int Team = 1;
 			public int EventAck; // Tot welke gebeurtenis hij is bijgekomen (log-volgnummer)
 
@@ -682,7 +682,7 @@ namespace GDF_shockwave
 			{
 				if ( soort != P_WELKOM || Verbonden )
 					return;
-				hostAdres = (System.Net.IPEndPoint) van; // vanaf nu is dit de host
+				hostAdres = van; // vanaf nu is dit de host
 			}
 
 			switch ( soort )
@@ -905,7 +905,7 @@ namespace GDF_shockwave
 		public class Speler
 		{
 			public string Naam = "";
-			public int TankType; // 0-11
+			public int TankType; // 0-3
 			public int Team = 1;
 			public int Ai;
 			public int NetwerkId = -1;
