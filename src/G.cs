@@ -155,7 +155,7 @@ namespace GDF_shockwave
         public static double tuning_selectedstability = 0.2;
 
         // ================================================================
-        // zwaartekracht
+        // zwaartekracht, level, camera en randen
         // ================================================================
 
         /// <summary>
@@ -180,7 +180,7 @@ namespace GDF_shockwave
         public static bool withoutVBorders;
 
         // ================================================================
-        // diploma's
+        // campagnelevels: voorwaarden en pogingen
         // ================================================================
 
         public static int slimheid = 3;

@@ -10,7 +10,7 @@ public class Muur(uint id) : GmObject(id)
     private Onderdeel blok, rok;
 
     /// <summary>
-    /// Muren zijn niet dynamisch: zij componeren de basisarchitectuur.
+    /// Muren zijn niet dynamisch: zij vormen de basisarchitectuur.
     /// </summary>
     public override NetSoort NetSoort => NetSoort.Stil;
 

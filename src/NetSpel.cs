@@ -3,7 +3,7 @@ namespace GDF_shockwave
     public enum NetRol
     {
         Geen,   // geen online spel
-        Host,   // eigen de spelsimulatie
+        Host,   // rekent de spelsimulatie
         Klant,  // ontvangt toestanden
     }
 

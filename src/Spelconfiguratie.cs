@@ -3,7 +3,7 @@ using System;
 namespace GDF_shockwave
 {
     /// <summary>
-    /// De poule met spelvarianten (Mappen/QuickGames) en het plaatsen/inrichten van de tanks
+    /// De lijsten met spelvarianten (Mappen/QuickGames) en het plaatsen/inrichten van de tanks
     /// en upgrades in de kamer.
     /// </summary>
     public static class Spelconfiguratie

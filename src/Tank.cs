@@ -8,17 +8,17 @@ namespace GDF_shockwave
 {
     public class Tank : GmObject, ICameraDoel
     {
-        // Variabelen van GmObject die hier zichtbaar op x,y,z na
+        // De plek van het doelwit, waar de AI heen stuurt
         public double sx, sy;
 
-        // Privé variabelen
+        // Het richten van de AI
         public double aim_richting;
         private bool target_special_allowed;
         private double aimposx, aimposy;
         public GmObject doelwit_previous;
         private bool heeftStrategie;
 
-        // Public variabelen
+        // Eigenschappen en toestand van de tank
         public int ai;
         public int special_weapon;
         private double aimSpecial = -1;
@@ -74,7 +74,7 @@ namespace GDF_shockwave
         public double startY;
         public double startDirection;
 
-        // Terugvoeren zaken die aan de besturing voorafgingen
+        // Wie de tank bestuurt, en wat het netwerk van hem meldt
         public int bestuurder = -1;
         public bool aim_button_pressed = false;
         private int netLevens = -1;       // netwerkcache
@@ -1368,7 +1368,7 @@ namespace GDF_shockwave
 
         #endregion
 
-        #region Ander bestuurd tank-object
+        #region Van de vloer gevallen: verder als TankStuk
         private void scr_change()
         {
             if (fall)
@@ -1425,7 +1425,7 @@ namespace GDF_shockwave
         }
         #endregion
 
-        #region Tekenen over
+        #region Tekenen
         private TankModel model;
         private double tekenRichting0;
 
@@ -1726,7 +1726,7 @@ namespace GDF_shockwave
 
         #endregion
 
-        #region Gegevens gescheiden
+        #region Botsvak per tanktype
         public static Masker MaskerVoorType(int type)
         {
             switch (type)
