@@ -11,7 +11,7 @@ namespace GDF_shockwave
         // De plek van het doelwit, waar de AI heen stuurt
         public double sx, sy;
 
-        // Het richten van de AI
+        // Richten, doelwit en strategie van de AI
         public double aim_richting;
         private bool target_special_allowed;
         private double aimposx, aimposy;
