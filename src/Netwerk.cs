@@ -72,7 +72,7 @@ namespace GDF_shockwave
 		public static bool IsKlant => Rol == NetRol.Klant;
 		public static bool Actief => Rol != NetRol.Geen;
 		/// <summary>Het adres van de host (alleen bij een klant).</summary>
-		private static System.Net.IPEndPoint hostAdres;
+		private static IPEndPoint hostAdres;
 		private static double aanmeldenBegin;
 		private static double aanmeldenVolgende;
 		private static double hostLaatstGehoord;
@@ -158,7 +158,7 @@ namespace GDF_shockwave
 		/// <summary>
 		/// Een pakket uitpakken. Een pakket van een andere versie: melden, en naast laten. Een pakket dat we niet kennen: ook naast laten.
 		/// </summary>
-		private static void VerwerkPakket( byte[] data, System.Net.IPEndPoint van, double nu )
+		private static void VerwerkPakket( byte[] data, IPEndPoint van, double nu )
 		{
 			if ( data.Length < 4 || data[0] != 'S' || data[1] != 'W' )
 				return;
@@ -189,7 +189,7 @@ namespace GDF_shockwave
 		}
 
 		/// <summary>Stuurt een pakket, onbetrouwbaar: een fout bij het versturen wordt genegeerd.</summary>
-		private static void Stuur( byte[] data, System.Net.IPEndPoint naar )
+		private static void Stuur( byte[] data, IPEndPoint naar )
 		{
 			try
 			{
@@ -209,7 +209,7 @@ namespace GDF_shockwave
 				// Op Windows: een pakket terugkrijgen dat we niet kunnen versturen (het ene systeem is weg) is geen fout.
 				if ( OperatingSystem.IsWindows() )
 					try { s.IOControl( -1744830452 /* SIO_UDP_CONNRESET */, new byte[] { 0, 0, 0, 0 }, null ); } catch { }
-				s.Bind( new System.Net.IPEndPoint( IPAddress.Any, poort ) );
+				s.Bind( new IPEndPoint( IPAddress.Any, poort ) );
 
 				socket = s;
 				sessie++;
@@ -237,7 +237,7 @@ namespace GDF_shockwave
 			{
 				try
 				{
-					EndPoint van = new System.Net.IPEndPoint( IPAddress.Any, 0 );
+					EndPoint van = new IPEndPoint( IPAddress.Any, 0 );
 					int n = s.ReceiveFrom( buffer, ref van );
 					if ( n < 4 )
 						continue;
@@ -247,7 +247,7 @@ namespace GDF_shockwave
 					binnen.Enqueue( new Binnen
 					{
 						Data = kopie,
-						Van = (System.Net.IPEndPoint) van,
+						Van = (IPEndPoint) van,
 						Tijd = Klok,
 						Sessie = mijnSessie
 					} );
@@ -305,7 +305,7 @@ namespace GDF_shockwave
 		public class Klant
 		{
 			public byte Id;
-			public System.Net.IPEndPoint Adres;
+			public IPEndPoint Adres;
 			public string Naam = "";
 			public int TankType; // 0-3
 			public int Team = 1;
@@ -372,7 +372,7 @@ namespace GDF_shockwave
 		/// <summary>Een nieuwe kamer bij de host: de epoch gaat één op.</summary>
 		public static void NieuweKamer() => HostEpoch = ( HostEpoch + 1 ) & 0xFFFF;
 
-		private static void HostPakket( byte soort, PakketLezer r, System.Net.IPEndPoint van, double nu )
+		private static void HostPakket( byte soort, PakketLezer r, IPEndPoint van, double nu )
 		{
 			Klant? k = klanten.Find( x => x.Adres.Equals( van ) );
 
@@ -448,7 +448,7 @@ namespace GDF_shockwave
 			return 0;
 		}
 
-		private static void Weiger( System.Net.IPEndPoint van, string reden )
+		private static void Weiger( IPEndPoint van, string reden )
 		{
 			PakketSchrijver s = Nieuw( P_GEWEIGERD );
 			s.Tekst( reden );
@@ -614,7 +614,7 @@ namespace GDF_shockwave
 			{
 				try
 				{
-					ip = System.Net.Dns.GetHostAddresses( adres.Trim() ).FirstOrDefault( a => a.AddressFamily == AddressFamily.InterNetwork );
+					ip = Dns.GetHostAddresses( adres.Trim() ).FirstOrDefault( a => a.AddressFamily == AddressFamily.InterNetwork );
 				}
 				catch
 				{
@@ -629,7 +629,7 @@ namespace GDF_shockwave
 			if ( fout != null )
 				return fout;
 			Rol = NetRol.Klant;
-			hostAdres = new System.Net.IPEndPoint( ip, POORT );
+			hostAdres = new IPEndPoint( ip, POORT );
 			aanmeldenBegin = Klok;
 			aanmeldenVolgende = 0;
 			return null;
@@ -673,7 +673,7 @@ namespace GDF_shockwave
 				Fout = "De verbinding met de host is verbroken.";
 		}
 
-		private static void KlantPakket( byte soort, PakketLezer r, System.Net.IPEndPoint van, double nu )
+		private static void KlantPakket( byte soort, PakketLezer r, IPEndPoint van, double nu )
 		{
 			if ( van.Port != POORT )
 				return;
@@ -751,7 +751,7 @@ namespace GDF_shockwave
 				}
 			}
 
-			SpelRoom? spel = GDF.Game.CurrentRoom as SpelRoom;
+			SpelRoom? spel = Game.CurrentRoom as SpelRoom;
 
 			if ( kamer == KAMER_SPEL )
 				spel?.OntvangHostStap( epoch, stap );
@@ -776,7 +776,7 @@ namespace GDF_shockwave
 		}
 
 		/// <summary>De gebeurtenissen die van de host zijn ontvangen, in volgorde.</summary>
-		public static readonly System.Collections.Generic.Queue<byte[]> Gebeurtenissen = new System.Collections.Generic.Queue<byte[]>();
+		public static readonly Queue<byte[]> Gebeurtenissen = new Queue<byte[]>();
 
 		/// <summary>Wat wij op het eind van een stap aan de host melden.</summary>
 		public static void KlantVerstuur()
@@ -804,7 +804,7 @@ namespace GDF_shockwave
 		private struct Binnen
 		{
 			public byte[] Data;
-			public System.Net.IPEndPoint Van;
+			public IPEndPoint Van;
 			public double Tijd;
 			public int Sessie;
 		}
