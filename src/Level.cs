@@ -730,7 +730,7 @@ namespace GDF_shockwave
             // de naam van de anderen, altijd aan hun tank zelf geknoopt
             foreach (var t in Alle<Tank>())
             {
-                if (string.IsNullOrEmpty(t.naam) || t == (_tank_camera as Tank)) continue;
+                if (string.IsNullOrEmpty(t.naam) || t == _tank_camera) continue;
                 var cam = Camera;
                 var afstand = (Gm.NaarGdf(t.TekenX, t.TekenY, t.TekenZ) - cam.Position).Length * Gm.SCHAAL;
                 var grootte = (float)Math.Round(10 * Math.Max(0.45, Math.Min(1, 250 / Math.Max(1, afstand))) * 2) / 2f;

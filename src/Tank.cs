@@ -1257,7 +1257,7 @@ namespace GDF_shockwave
             if (z > other.z)
                 ground = other.z;
             // Botsen met z-as
-            // Nieuw: botsen kan alleen als ze op elkaars hoogte zijn
+            // Botsen kan alleen als ze op elkaars hoogte zijn
             if ((z >= other.z && z <= other.z + other.height) ||
                 (other.z >= z && other.z <= z + height))
             {
@@ -1677,9 +1677,7 @@ namespace GDF_shockwave
             double f;
             if (volgStap <= moment0.Stap || lengte == 1)
             {
-                Moment m = volgStap <= moment0.Stap ? moment0 : momentX;
-                mo = m;
-                vr = m;
+                vr = mo = volgStap <= moment0.Stap ? moment0 : momentX;
                 f = 0;      // Voorgaand moment is actueel
             }
             else if (volgStap >= momentX.Stap)
