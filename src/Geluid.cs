@@ -77,7 +77,7 @@ namespace GDF_shockwave
         private static bool geladen = false;
 
         // ================================================================
-        // implementaties
+        // afspelen
         // ================================================================
         public static void play_music(int nummer)
         {
