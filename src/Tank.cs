@@ -146,7 +146,7 @@ namespace GDF_shockwave
                 }
                 else
                 {
-                    if (rammen == false)
+                    if (!rammen)
                     {
                         if (distance_to_object(doelwit) >= 50)
                         {
@@ -1105,7 +1105,7 @@ namespace GDF_shockwave
             }
 
             scr_change();
-            if (Bestaat == false)
+            if (!Bestaat)
                 return;
 
             if (topsnelheid_save == -1) topsnelheid_save = topsnelheid;
@@ -1153,9 +1153,9 @@ namespace GDF_shockwave
                     motion_add(direction, -tank_stability * (1.05 - cosinus));
                 }
 
-                if (brake == true && speed > 0)
+                if (brake && speed > 0)
                     speed += -speed_plus;
-                if (brake == true && speed < 0)
+                if (brake && speed < 0)
                     speed += speed_plus;
             }
 
