@@ -19,7 +19,7 @@ public class Scherm
     public Scherm(Room room) { this.room = room; }
 
     public float Breedte => room.UIWidth;
-    public float Hoogte => 768;
+    public float Hoogte => room.UIHeight;
     public static float Punten(float pt) => pt * 4f / 3f * 32f * 0.85f;
 
     public float OffsetX;
