@@ -9,7 +9,7 @@ namespace GDF_shockwave
     /// eigenschappen x, y, hspeed, direction, alarm[] enz. Zo hoeft elke vertaalde
     /// regel niet anders te schrijven dan in het GM-bestand stond.
     /// </summary>
-    public abstract class GmObject : GDF.Instance
+    public abstract class GmObject : Instance
     {
         // ------------------------------------------------------------------
         // positie
@@ -140,7 +140,7 @@ namespace GDF_shockwave
         public virtual void BijVernietigen() { }
 
         /// <summary>De botsingen die werkelijk iets doen (GM: de collision-events).</summary>
-        public virtual System.Type[] Botsingen { get { return null; } }
+        public virtual Type[] Botsingen { get { return null; } }
         public virtual void Botsing(GmObject other) { }
 
         public virtual void Teken() { }

@@ -22,7 +22,7 @@ public abstract class SpelRoom : Room
     public int Stappen { get; private set; }
 
     private readonly List<GmObject> objecten = new();
-    private readonly Dictionary<System.Type, List<GmObject>> perType = new();
+    private readonly Dictionary<Type, List<GmObject>> perType = new();
     private readonly Stopwatch klok = new();
 
     public double RoomBreedte = 1024;
@@ -43,7 +43,7 @@ public abstract class SpelRoom : Room
 
     public T Maak<T>(double x, double y) where T : GmObject => (T)Maak(typeof(T), x, y);
 
-    public GmObject Maak(System.Type type, double x, double y)
+    public GmObject Maak(Type type, double x, double y)
     {
         nieuweX = x; nieuweY = y;
         return (GmObject)InstanceCreate(Gm.NaarGdf(x, y, 0), type);
@@ -76,7 +76,7 @@ public abstract class SpelRoom : Room
             netObjecten.Remove(o.NetId);
     }
 
-    public List<GmObject> Objecten(System.Type type)
+    public List<GmObject> Objecten(Type type)
         => perType.TryGetValue(type, out var lijst) ? lijst : leeg;
 
     public IEnumerable<T> Alle<T>() where T : GmObject
@@ -398,7 +398,7 @@ public abstract class SpelRoom : Room
         Urho.Key.F5, Urho.Key.F6, Urho.Key.F8, Urho.Key.F9, Urho.Key.F10, Urho.Key.F11,
         Urho.Key.Backspace, Urho.Key.Delete, Urho.Key.Y, Urho.Key.N };
 
-    private static readonly System.Type[] netTypen = {
+    private static readonly Type[] netTypen = {
         null, typeof(Tank), typeof(Kogel), typeof(Explosie), typeof(UpgradeWapen), typeof(UpgradePower),
         typeof(UpgradeWapenVast), typeof(UpgradePowerVast), typeof(TankStuk), typeof(Vloer), typeof(Muur) };
 }
