@@ -15,58 +15,58 @@ namespace GDF_shockwave
                 case 0:
                     break;
                 case 1:
-                    Campagne.Campagne1(l);
+                    Campagne1(l);
                     break;
                 case 2:
-                    Campagne.Campagne2(l);
+                    Campagne2(l);
                     break;
                 case 3:
-                    Campagne.Campagne3(l);
+                    Campagne3(l);
                     break;
                 case 4:
-                    Campagne.Campagne4(l);
+                    Campagne4(l);
                     break;
                 case 5:
-                    Campagne.Campagne5(l);
+                    Campagne5(l);
                     break;
                 case 6:
-                    Campagne.Campagne6(l);
+                    Campagne6(l);
                     break;
                 case 7:
-                    Campagne.Campagne7(l);
+                    Campagne7(l);
                     break;
                 case 8:
-                    Campagne.Campagne8(l);
+                    Campagne8(l);
                     break;
                 case 9:
-                    Campagne.Campagne9(l);
+                    Campagne9(l);
                     break;
                 case 10:
-                    Campagne.Campagne10(l);
+                    Campagne10(l);
                     break;
                 case 11:
-                    Campagne.Campagne11(l);
+                    Campagne11(l);
                     break;
                 case 12:
-                    Campagne.Campagne12(l);
+                    Campagne12(l);
                     break;
                 case 13:
-                    Campagne.Campagne13(l);
+                    Campagne13(l);
                     break;
                 case 14:
-                    Campagne.Campagne14(l);
+                    Campagne14(l);
                     break;
                 case 15:
-                    Campagne.Campagne15(l);
+                    Campagne15(l);
                     break;
                 case 16:
-                    Campagne.Campagne16(l);
+                    Campagne16(l);
                     break;
                 case 17:
-                    Campagne.Campagne17(l);
+                    Campagne17(l);
                     break;
                 case 18:
-                    Campagne.Campagne18(l);
+                    Campagne18(l);
                     break;
             }
         }
